@@ -1,0 +1,123 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ForgotPasswordPanel : MonoBehaviour
+{
+    #region INSPECTOR_VARIABLES
+
+    public InputField inputFieldEmail;
+    public Text txtMessage;
+
+    #endregion
+
+    #region PRIVATE_MEMBER_VARIABLES
+
+    #endregion
+
+    #region UNITY_CALLBACKS
+
+    private void OnEnable()
+    {
+        txtMessage.text = string.Empty;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+        // Enter submits the form from the keyboard on every frame the panel is active.
+        if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
+        {
+            OnSubmitButtonTap();
+        }
+
+    }
+
+
+    #endregion
+
+    #region PRIVATE_METHODS
+    #endregion
+
+    #region PUBLIC_METHODS
+    #endregion
+
+    #region BUTTON_TAPS
+
+    public void OnSubmitButtonTap()
+    {
+
+        txtMessage.text = string.Empty;
+
+        // The trimmed email is sent, but IsEmailValid checks the untrimmed field text.
+        string email = inputFieldEmail.text.Trim();
+
+        if (string.IsNullOrEmpty(email))
+        {
+            txtMessage.text = "Email is empty.";
+        }
+        else if (IsEmailValid())
+        {
+            UIManager.Instance.DisplayLoader("Please wait..");
+
+            PokerAPIManager.Instance.ForgotPassword(email, (socket, packet, args) =>
+             {
+
+                 Debug.Log(packet.ToString());
+
+                 UIManager.Instance.HideLoader();
+
+                 JSONArray objects = new JSONArray(packet.ToString());
+                 JSON_Object obj = objects.getJSONObject(0);
+
+                 UIManager.Instance.DisplayMessagePanel(obj.getString("message"), () =>
+                 {
+                     if (obj.getString("status").Equals("success"))
+                     {
+                         this.Close();
+                     }
+                 });
+
+             });
+        }
+        else
+        {
+            txtMessage.text = "Email is invalid.";
+        }
+    }
+
+
+
+    #endregion
+
+    #region GETTER_SETTER_METHODS
+    #endregion
+
+    private bool IsEmailValid()
+    {
+        string _emailAddress = inputFieldEmail.text;
+
+        if (_emailAddress.Contains("@") && _emailAddress.Contains("."))
+        {
+            int intAtLoc = _emailAddress.IndexOf("@");
+            int intDotLoc = _emailAddress.IndexOf(".");
+            if (Mathf.Abs(intAtLoc - intDotLoc) == 1)
+            {
+                return false;
+            }
+        }
+        else
+        {
+            return false;
+        }
+
+        System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        System.Text.RegularExpressions.Match match = regex.Match(_emailAddress);
+        if (!match.Success)
+        {
+            return false;
+        }
+
+        return true;
+    }
+}

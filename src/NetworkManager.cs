@@ -1,0 +1,36 @@
+using UnityEngine;
+using EasyUI.Toast;
+using UnityEngine.UI;
+
+public class NetworkManager : Singleton<NetworkManager>
+{
+    public delegate void OnPlayerConnectedToNetwork(bool success);
+    public static event OnPlayerConnectedToNetwork onPlayerConnectedToNetwork;
+
+    void Start()
+    {
+        
+    }
+
+    void OnEnable()
+    {
+        onPlayerConnectedToNetwork += HandleOnPlayerConnectedToNetwork;
+    }
+
+    void OnDisable()
+    {
+        onPlayerConnectedToNetwork -= HandleOnPlayerConnectedToNetwork;
+    }
+
+    void HandleOnPlayerConnectedToNetwork(bool success)
+    {
+
+    }
+
+    public static void FirePlayerConnectedToNetwork()
+    {
+        bool eventValue = true;
+        if (onPlayerConnectedToNetwork != null)
+            onPlayerConnectedToNetwork(eventValue);
+    }
+}
