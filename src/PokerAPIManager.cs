@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using BestHTTP.JSON;
-using LitJson;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
 

@@ -136,7 +136,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 
 	private void Start()
     {
-		if (UIManager.Instance.lobbyPanel.selectedGameType == GameType.Texus)
+		if (UIManager.Instance.lobbyPanel.selectedGameType == GameType.Texas)
 		{
 			gameSocket = UIManager.Instance.socketManager.Socket;
 		}
@@ -264,7 +264,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 
 	public void HighlightWinner()
 	{
-		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
 		{
 			if (UIManager.Instance.texasGamePanel.GetActivePlayersCount () > 1)
 			{
@@ -324,7 +324,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 
 	public void HighlightWinningCards(PokerHandStrength handStrength)
 	{
-		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
 		{
 			// Cards in the best hand fade to full alpha, and the rest dim to 0.25, both over 0.25
 			// seconds. Only the ownPlayer card views are checked, because those hold the revealed
@@ -689,7 +689,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
                     // This undoes the dimming from HighlightWinningCards.
                     if (this.playerId.Equals(PokerAPIManager.Instance.playerId))
                     {
-                        if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+                        if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
                         {
                             ownPlayerCard1.DisplayCardWithoutAnimation(playerInfo.cards[0]);
                             ownPlayerCard1.imgCard.CrossFadeAlpha(1, 0.0f, true);
@@ -728,7 +728,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		{
 			if (UIManager.Instance.texasGamePanel.GetActivePlayersCount () > 1)
 			{
-				if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+				if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
 				{
 					ownPlayerCard1.Open ();
 					ownPlayerCard1.DisplayCardWithoutAnimation (playerInfo.cards [0]);
@@ -770,7 +770,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
     void OnPokerResetGame(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
     {
         Log("----------Poker Reset Game---------- " + packet.ToString());
-        if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+        if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
         {
             BetAmount = 0;
             ownPlayerCard1.ResetImage();
@@ -1010,7 +1010,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	{
 		SoundManager.Instance.PlayCardSound ();
 
-		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texus)
+		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
 		{
 			otherPlayerCard1.ResetImage ();
 			otherPlayerCard1.Close ();

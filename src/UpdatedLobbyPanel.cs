@@ -101,14 +101,14 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
     public void OnGameTypeButtonTap()
     {
         // Only two variants; each tap flips between them.
-        selectedGameType = selectedGameType == GameType.TexasHoldEm ? GameType.Omaha : GameType.TexasHoldEm;
+        selectedGameType = selectedGameType == GameType.Texas ? GameType.Omaha : GameType.Texas;
 
         SetGameTypeBgImage();
     }
 
     private void SetGameTypeBgImage()
     {
-        imgTexasOmahaSelect.sprite = selectedGameType == GameType.TexasHoldEm ? spTexasSelect : spOmahaSelect;
+        imgTexasOmahaSelect.sprite = selectedGameType == GameType.Texas ? spTexasSelect : spOmahaSelect;
     }
 
     public void OnStakeValueChanged()

@@ -92,6 +92,25 @@ namespace BestHTTP.SocketIO
             }
         }
 
+        /// <summary>Every registered server once (SocketManager.DispatchAll hands each the frame's time).</summary>
+        internal static List<IInProcessServer> All()
+        {
+            lock (servers)
+            {
+                List<IInProcessServer> all = new List<IInProcessServer>();
+
+                foreach (IInProcessServer server in servers.Values)
+                {
+                    if (!all.Contains(server))
+                    {
+                        all.Add(server);
+                    }
+                }
+
+                return all;
+            }
+        }
+
         private static string Key(string host, int port)
         {
             return host.ToLowerInvariant() + ":" + port;

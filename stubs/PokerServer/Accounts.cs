@@ -1,0 +1,148 @@
+// Stands in for the game's server: its player accounts and the profile pictures they upload,
+// kept in memory.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace PokerServer
+{
+    /// <summary>One player's account.</summary>
+    internal class Account
+    {
+        public string Id;
+        public string Username;
+        public string Email;
+        public string Password;
+        public string Firstname;
+        public string Lastname;
+        public string Mobile;
+        public string Gender;
+        public long Chips;
+        /// <summary>A path under the server's base URL ("uploads/&lt;file&gt;"), or "" when none.</summary>
+        public string ProfilePic = string.Empty;
+        public string Token = string.Empty;
+        public string CreatedAt;
+        public string UpdatedAt;
+
+        /// <summary>The player object of the login and profile responses.</summary>
+        public Dictionary<string, object> ToPlayer()
+        {
+            return new Dictionary<string, object>
+            {
+                { "id", Id },
+                { "username", Username },
+                { "email", Email },
+                { "firstname", Firstname },
+                { "lastname", Lastname },
+                { "mobile", Mobile },
+                { "gender", Gender },
+                { "chips", Chips },
+                { "profilePic", ProfilePic },
+                { "status", "active" },
+                { "activationCode", string.Empty },
+                { "createdAt", CreatedAt },
+                { "updatedAt", UpdatedAt },
+                { "socketId", string.Empty },
+                { "token", Token }
+            };
+        }
+
+        /// <summary>The profile that a table sends with each seated player.</summary>
+        public Dictionary<string, object> ToProfile()
+        {
+            return new Dictionary<string, object>
+            {
+                { "id", Id },
+                { "firstname", Firstname },
+                { "lastname", Lastname },
+                { "username", Username },
+                { "email", Email },
+                { "mobile", Mobile },
+                { "gender", Gender },
+                { "profilePic", ProfilePic }
+            };
+        }
+    }
+
+    /// <summary>Every account, and the saved pictures by file name.</summary>
+    internal class AccountStore
+    {
+        #region Fields
+
+        public const long NewAccountChips = 10000;
+
+        private readonly List<Account> accounts = new List<Account>();
+        private readonly Dictionary<string, byte[]> pictures = new Dictionary<string, byte[]>();
+        private int nextId = 1;
+        private int nextPicture = 1;
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>Makes an account; the caller has checked that username and email are free.</summary>
+        public Account Add(string username, string password, string email, string firstname, string lastname,
+            string mobile, string gender, long chips)
+        {
+            string now = Now();
+            Account account = new Account
+            {
+                Id = "player" + (nextId++).ToString(CultureInfo.InvariantCulture),
+                Username = username,
+                Password = password,
+                Email = email,
+                Firstname = firstname,
+                Lastname = lastname,
+                Mobile = mobile,
+                Gender = gender,
+                Chips = chips,
+                CreatedAt = now,
+                UpdatedAt = now
+            };
+            accounts.Add(account);
+            return account;
+        }
+
+        public Account FindById(string id)
+        {
+            return string.IsNullOrEmpty(id) ? null : accounts.Find(a => a.Id == id);
+        }
+
+        public Account FindByUsername(string username)
+        {
+            return string.IsNullOrEmpty(username)
+                ? null
+                : accounts.Find(a => string.Equals(a.Username, username.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Account FindByEmail(string email)
+        {
+            return string.IsNullOrEmpty(email)
+                ? null
+                : accounts.Find(a => string.Equals(a.Email, email.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Keeps a PNG for the account and gives its path under the base URL.</summary>
+        public string SavePicture(Account account, byte[] png)
+        {
+            // A new name each time, so a fresh upload never reads as the old picture.
+            string file = account.Id + "_" + (nextPicture++).ToString(CultureInfo.InvariantCulture) + ".png";
+            pictures[file] = png;
+            return "uploads/" + file;
+        }
+
+        /// <summary>A saved picture by file name, or null.</summary>
+        public byte[] GetPicture(string file)
+        {
+            byte[] png;
+            return pictures.TryGetValue(file, out png) ? png : null;
+        }
+
+        public static string Now()
+        {
+            return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+        }
+
+        #endregion
+    }
+}
