@@ -130,14 +130,15 @@ namespace Host
                         break;
                 }
             }
+            catch (TargetInvocationException e)
+            {
+                // The game's code threw, as Unity would log it.
+                _output.WriteLine("error: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+                Console.Error.WriteLine(e.InnerException);
+            }
             catch (Exception e)
             {
-                if (e is TargetInvocationException && e.InnerException != null)
-                {
-                    e = e.InnerException;
-                }
                 _output.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
-                Console.Error.WriteLine(e);
             }
             return 0;
         }
@@ -198,16 +199,17 @@ namespace Host
             Resolve(words[0], out target, out member);
             string arg = words.Length > 1 ? words[1] : null;
 
-            // A button field taps that button, as a finger would.
+            // A button (a field, or a button object of that name in the component's object) is tapped
+            // as a finger would.
             FieldInfo field = target.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (field != null && field.GetValue(target) is Button)
+            Button button = field != null ? field.GetValue(target) as Button : null;
+            if (field == null && target.GetType().GetMethod(member, BindingFlags.Instance | BindingFlags.Public) == null)
             {
-                Button button = (Button)field.GetValue(target);
-                if (!button.gameObject.activeInHierarchy || !button.interactable)
-                {
-                    _output.WriteLine("error: " + member + " is not shown or not interactable");
-                    return;
-                }
+                button = FindButton(target.transform, member);
+            }
+            if (button != null)
+            {
+                EnsureUsable(button, member);
                 button.onClick.Invoke();
                 return;
             }
@@ -249,10 +251,39 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// A player can only use a control that is shown and interactable.
+        /// </summary>
+        private static void EnsureUsable(Selectable control, string name)
+        {
+            if (!control.gameObject.activeInHierarchy || !control.interactable)
+            {
+                throw new InvalidOperationException(name + " is " + (control.gameObject.activeInHierarchy ? "not interactable" : "not shown"));
+            }
+        }
+
+        private static Button FindButton(Transform parent, string name)
+        {
+            foreach (Transform child in parent)
+            {
+                Button button = child.gameObject.name == name ? child.gameObject.GetComponent<Button>() : null;
+                if (button == null)
+                {
+                    button = FindButton(child, name);
+                }
+                if (button != null)
+                {
+                    return button;
+                }
+            }
+            return null;
+        }
+
         private void TypeText(string rest)
         {
             string[] words = rest.Split(new[] { ' ' }, 2);
             InputField input = ControlField<InputField>(words[0]);
+            EnsureUsable(input, words[0]);
             input.text = words.Length > 1 ? words[1] : string.Empty;
             input.onEndEdit.Invoke(input.text);
         }
@@ -272,6 +303,11 @@ namespace Host
                 throw new MissingFieldException(target.GetType().Name, member);
             }
             object current = field != null ? field.GetValue(target) : property.GetValue(target);
+
+            if (current is Selectable)
+            {
+                EnsureUsable((Selectable)current, words[0]);
+            }
 
             if (current is Toggle)
             {
@@ -501,7 +537,8 @@ namespace Host
             }
             if (game != null)
             {
-                sb.AppendLine(indent + go.name + " (" + game.GetType().Name + ")");
+                Text own = go.GetComponent<Text>();
+                sb.AppendLine(indent + go.name + " (" + game.GetType().Name + ")" + (own != null && own.text.Length > 0 ? ": " + own.text : string.Empty));
                 PrintChildren(go.transform, indent + "  ", sb);
                 return;
             }
@@ -533,6 +570,17 @@ namespace Host
             else if (button != null)
             {
                 buttons.Add(go.name + (button.interactable ? string.Empty : " (off)"));
+            }
+            else if (text == null && go.GetComponents<Component>().Length == 1 && !go.name.EndsWith("Holder"))
+            {
+                // A group made for a field (loginObject, cashGameObject, texas...): its contents indented under it.
+                StringBuilder group = new StringBuilder();
+                PrintChildren(go.transform, indent + "  ", group);
+                if (group.Length > 0)
+                {
+                    sb.AppendLine(indent + go.name);
+                    sb.Append(group);
+                }
             }
             else
             {

@@ -100,7 +100,7 @@ namespace Host
 
         /// <summary>
         /// "Type.container: fields": these fields go inside the container field of the same
-        /// component, so hiding the container hides them.
+        /// component, so hiding the container hides them. The container is made with its first member.
         /// </summary>
         private static readonly string[] Layout =
         {
@@ -313,6 +313,7 @@ namespace Host
             "LobbyPanel.txtUpdateProfile = UPDATE PROFILE",
             "LobbyPanel.txtChangePassword = CHANGE PASSWORD",
             "BetPanel.txtRaiseButton = RAISE",
+            "Loader.txtMessage = Please wait..",
         };
 
         /// <summary>
@@ -440,7 +441,9 @@ namespace Host
         private void SetSceneValues(UIManager ui, PokerAPIManager api, LobbyPanel lobby, TexasGameManager table)
         {
             ui.spDefaultProfileImage = _defaultProfile;
-            ui.canPreviewUI = false;
+            // The panels read their preview button's label in OnEnable, which finds no label on a
+            // hidden button: the preview buttons are shown.
+            ui.canPreviewUI = true;
             ui.ttt = new Texture2D(2, 2);
             ui.ttt.LoadImage(File.ReadAllBytes(Scenes.PlaceholderPngPath));
 
@@ -536,17 +539,17 @@ namespace Host
         #region Filling References
 
         /// <summary>
-        /// Fills the empty serialized references of one component: Sprites with the blank sprite,
-        /// lists with new empty lists (or their elements, per Lists), a reference to one of the game's
-        /// own components with the scene's one instance of it (PokerCard: a new card per field), any
+        /// Fills the empty serialized fields of one component: Sprites with the blank sprite, lists
+        /// with new empty lists (or their elements, per Lists), strings and [Serializable] classes as
+        /// Unity's serializer leaves them (empty, not null), a reference to one of the game's own
+        /// components with the scene's one instance of it (PokerCard: a new card per field), any
         /// other Component or GameObject with a new child object under a holder of its own.
         /// </summary>
         private void Fill(Component owner)
         {
             string typeName = owner.GetType().Name;
-            HashSet<string> containers = new HashSet<string>(Layout.Where(l => Type(l) == typeName).Select(Member));
 
-            foreach (FieldInfo field in SerializedFields(owner.GetType()).OrderBy(f => containers.Contains(f.Name) ? 0 : 1))
+            foreach (FieldInfo field in SerializedFields(owner.GetType()))
             {
                 Type type = field.FieldType;
                 object value = field.GetValue(owner);
@@ -614,7 +617,13 @@ namespace Host
             string layout = Layout.FirstOrDefault(l => Type(l) == owner.GetType().Name && Fields(l).Contains(fieldName));
             if (layout != null)
             {
-                parent = ((GameObject)FieldOf(owner, Member(layout))).transform;
+                // The container is made where its first member is, if it is not there yet.
+                string containerName = Member(layout);
+                if (IsEmpty(FieldOf(owner, containerName)))
+                {
+                    SetField(owner, containerName, Make(typeof(GameObject), owner, containerName, containerName));
+                }
+                parent = ((GameObject)FieldOf(owner, containerName)).transform;
             }
 
             GameObject holder = Child(parent, name + "Holder");
@@ -720,7 +729,7 @@ namespace Host
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).OrderBy(f => f.MetadataToken))
                 {
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsInitOnly && !field.IsNotSerialized)
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         yield return field;
                     }

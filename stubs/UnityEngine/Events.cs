@@ -12,8 +12,8 @@ namespace UnityEngine.Events
 
     /// <summary>
     /// Base of the events. Listeners stand for the ones a scene author sets in the editor: on Instantiate they are
-    /// copied to the clone, and a listener on an object of the cloned tree (or a lambda that captured one) calls
-    /// the clone's object instead.
+    /// copied to the clone, and a listener on an object of the cloned tree (or a lambda that captured one, also
+    /// through another delegate it captured) calls the clone's object instead.
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
@@ -25,48 +25,104 @@ namespace UnityEngine.Events
 
         internal static Delegate Remap(Delegate listener, Dictionary<Object, Object> map)
         {
-            object target = listener.Target;
-            object mapped = target == null ? null : RemapTarget(target, map, 0);
-            return ReferenceEquals(mapped, target) ? listener : Delegate.CreateDelegate(listener.GetType(), mapped, listener.Method);
+            HashSet<object> visited = new HashSet<object>(ReferenceEqualityComparer.Instance);
+            if (!Reaches(listener, map, visited, 0))
+            {
+                return listener;
+            }
+            return (Delegate)Copy(listener, map, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
         }
 
         /// <summary>
-        /// The object itself, its clone, or for a lambda's captured variables a copy of them with cloned objects
-        /// in place of the originals.
+        /// Whether an object of the cloned tree is the listener's target or among a lambda's captured variables.
         /// </summary>
-        private static object RemapTarget(object target, Dictionary<Object, Object> map, int depth)
+        private static bool Reaches(object value, Dictionary<Object, Object> map, HashSet<object> visited, int depth)
         {
-            Object unityObject = target as Object;
+            if (value == null || depth > 6 || !visited.Add(value))
+            {
+                return false;
+            }
+            Object unityObject = value as Object;
+            if (!ReferenceEquals(unityObject, null))
+            {
+                return map.ContainsKey(unityObject);
+            }
+            Delegate listener = value as Delegate;
+            if (listener != null)
+            {
+                foreach (Delegate single in listener.GetInvocationList())
+                {
+                    if (Reaches(single.Target, map, visited, depth + 1))
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+            if (!IsClosure(value.GetType()))
+            {
+                return false;
+            }
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (Reaches(field.GetValue(value), map, visited, depth + 1))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The value with cloned objects in place of the originals: delegates and lambdas' captured variables are
+        /// copied, engine objects of the cloned tree replaced by their clones.
+        /// </summary>
+        private static object Copy(object value, Dictionary<Object, Object> map, Dictionary<object, object> copies)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            object done;
+            if (copies.TryGetValue(value, out done))
+            {
+                return done;
+            }
+            Object unityObject = value as Object;
             if (!ReferenceEquals(unityObject, null))
             {
                 Object clone;
-                return map.TryGetValue(unityObject, out clone) ? clone : target;
+                return map.TryGetValue(unityObject, out clone) ? clone : value;
             }
-            Delegate nested = target as Delegate;
-            if (nested != null)
+            Delegate listener = value as Delegate;
+            if (listener != null)
             {
-                return nested.Target == null || depth > 4 ? nested : Remap(nested, map);
-            }
-            Type type = target.GetType();
-            if (depth > 4 || !type.IsDefined(typeof(CompilerGeneratedAttribute), false))
-            {
-                return target;
-            }
-            object copy = null;
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                object value = field.GetValue(target);
-                object remapped = value == null ? null : RemapTarget(value, map, depth + 1);
-                if (!ReferenceEquals(remapped, value))
+                Delegate result = null;
+                foreach (Delegate single in listener.GetInvocationList())
                 {
-                    if (copy == null)
-                    {
-                        copy = memberwiseClone.Invoke(target, null);
-                    }
-                    field.SetValue(copy, remapped);
+                    object target = Copy(single.Target, map, copies);
+                    Delegate copy = ReferenceEquals(target, single.Target) ? single : Delegate.CreateDelegate(single.GetType(), target, single.Method);
+                    result = Delegate.Combine(result, copy);
                 }
+                copies[value] = result;
+                return result;
             }
-            return copy ?? target;
+            if (!IsClosure(value.GetType()))
+            {
+                return value;
+            }
+            object closure = memberwiseClone.Invoke(value, null);
+            copies[value] = closure;
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                field.SetValue(closure, Copy(field.GetValue(value), map, copies));
+            }
+            return closure;
+        }
+
+        private static bool IsClosure(Type type)
+        {
+            return type.IsClass && type.IsDefined(typeof(CompilerGeneratedAttribute), false);
         }
     }
 

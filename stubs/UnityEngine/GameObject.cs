@@ -22,10 +22,6 @@ namespace UnityEngine
         #endregion
 
         #region Constructors
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

@@ -83,7 +83,6 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
 
         /// <summary>
         /// Interpolates from a to b; t is clamped to [0, 1].
@@ -151,11 +150,6 @@ namespace UnityEngine
             return Axis(0f, 1f, 0f, euler.y) * Axis(1f, 0f, 0f, euler.x) * Axis(0f, 0f, 1f, euler.z);
         }
 
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return Euler(new Vector3(x, y, z));
-        }
-
         private static Quaternion Axis(float ax, float ay, float az, float degrees)
         {
             double half = degrees * Math.PI / 360.0;
@@ -196,15 +190,14 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
 
         private static float Wrap(double radians)
         {
             double d = radians * 180.0 / Math.PI % 360.0;
-            if (d < 0)
+            if (d <= 0)
             {
-                d += 360.0;
+                d = d < 0 ? d + 360.0 : 0.0;
             }
             if (d >= 359.9999)
             {
@@ -254,10 +247,6 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
-        }
-
-        public Color(float r, float g, float b) : this(r, g, b, 1f)
-        {
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }

@@ -358,14 +358,14 @@ namespace UnityEngine
     /// </summary>
     internal static class Messages
     {
-        private static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> cache = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>
         /// The method of that name with that many parameters, on the type or its bases below MonoBehaviour.
         /// </summary>
         internal static MethodInfo Find(Type type, string name, int parameterCount)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + parameterCount;
+            (Type, string, int) key = (type, name, parameterCount);
             MethodInfo found;
             lock (cache)
             {

@@ -174,16 +174,6 @@ namespace UnityEngine
                     result.Add(component);
                 }
             }
-            if (type == typeof(GameObject) || type == typeof(Object))
-            {
-                foreach (GameObject go in EngineLoop.AllObjects)
-                {
-                    if (!go.destroyed && go.activeInHierarchy)
-                    {
-                        result.Add(go);
-                    }
-                }
-            }
             return result.ToArray();
         }
         #endregion
