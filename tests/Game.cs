@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using BestHTTP.SocketIO;
+using Host;
+using PokerServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One run of the game for a test: "Main 1" built by the host's scene code, the server stand-in
+    /// on a free port (or none), a fresh PlayerPrefs file, and fixed frame steps.
+    /// </summary>
+    public sealed class Game : IDisposable
+    {
+        public const float Step = 0.05f;
+
+        public readonly GameServer Server;
+        public readonly HostConsole Console;
+        public readonly StringWriter Output = new StringWriter();
+        public readonly string PrefsPath;
+
+        public Game(bool withServer = true, string prefsPath = null)
+        {
+            EngineLoop.Reset();
+            SocketManager.CloseAll();
+            HistoryManager.GetInstance().ResetHistory();
+            Constants.Player.PlayerInfo = null;
+            Constants.Poker.TableId = Constants.Poker.TableNumber = Constants.Poker.GameId = Constants.Poker.GameNumber = string.Empty;
+            Constants.Poker.TipAmount = 0;
+
+            int port = FreePort();
+            Constants.PokerAPI.BaseUrl = "http://127.0.0.1:" + port + "/";
+            Constants.PokerAPI.UpdateProfileUrl = Constants.PokerAPI.BaseUrl + "player/updateProfile";
+            Constants.PokerAPI.SocketUrl = Constants.PokerAPI.BaseUrl + "socket.io/";
+
+            PrefsPath = prefsPath ?? Path.Combine(Path.GetTempPath(), "poker-prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+            PlayerPrefs.FilePath = PrefsPath;
+            AndroidJavaClass.GalleryImagePath = Scenes.PlaceholderPngPath;
+
+            if (withServer)
+            {
+                Server = new GameServer("127.0.0.1", port);
+            }
+            Console = new HostConsole(Output, Server);
+
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.MainSceneName);
+            Tick(0.5f);
+        }
+
+        public UIManager UI
+        {
+            get { return UIManager.Instance; }
+        }
+
+        /// <summary>Runs frames for that many seconds of game time.</summary>
+        public void Tick(float seconds)
+        {
+            for (float t = 0; t < seconds; t += Step)
+            {
+                EngineLoop.Tick(Step);
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after maxSeconds.</summary>
+        public void TickUntil(Func<bool> condition, float maxSeconds = 10f)
+        {
+            for (float t = 0; t < maxSeconds; t += Step)
+            {
+                if (condition())
+                {
+                    return;
+                }
+                EngineLoop.Tick(Step);
+            }
+            Assert.Fail("timed out waiting; screen:\n" + Console.Screen());
+        }
+
+        /// <summary>Runs console commands as the host takes them, one a line; wait runs frames.</summary>
+        public void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                Tick(Console.Execute(line));
+                EngineLoop.Tick(Step);
+            }
+        }
+
+        /// <summary>The text of UIManager's message box, or null while it is closed.</summary>
+        public string Message
+        {
+            get { return UI.IsMessagePanelOpen ? UI.txtMessage.text : null; }
+        }
+
+        /// <summary>Logs in through the login panel and waits for the lobby with its stakes.</summary>
+        public void Login(string username = "demo_user", string password = "123456")
+        {
+            TickUntil(() => UI.socketManager.State == SocketManager.States.Open && !UI.IsLoadingSomething);
+            Run("type LoginPanel.inputFieldUsername " + username, "type LoginPanel.inputFieldPassword " + password,
+                "tap LoginPanel.OnLoginButtonTap");
+            TickUntil(() => UI.lobbyPanel.gameObject.activeInHierarchy && !UI.IsLoadingSomething);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            SocketManager.CloseAll();
+            if (Server != null)
+            {
+                Server.Stop();
+            }
+            PlayerPrefs.FilePath = null;
+            File.Delete(PrefsPath);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
