@@ -610,6 +610,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
         // so the game panel reads them from the instance UIManager holds.
         LobbyPanel lp = UIManager.Instance.lobbyPanel;
         lp.selectedBlindAmount = smallBlind;
+        Constants.Poker.TipAmount = (long)smallBlind;
         lp.selectedMinBuyinAmount = minBuyinAmount;
         lp.selectedMaxBuyinAmount = maxBuyinAmount;
         lp.selectedLimitGameType = limitType;
@@ -619,6 +620,8 @@ public class LobbyPanel : Singleton<LobbyPanel>
         // OnUpdateChips later redraws the balance from the same PlayerInfo.chips value.
         Constants.Player.PlayerInfo.chips -= (long) selectedBuyinAmount;
 
+        // A room picked from the list and refused stays in TableId; this table is found by its stakes.
+        Constants.Poker.TableId = Constants.Poker.TableNumber = string.Empty;
         MyExtension.Open(UIManager.Instance.texasGamePanel);
         MyExtension.Close(this);
         

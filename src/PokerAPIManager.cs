@@ -154,6 +154,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         // false result also opens a message panel.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
+            UIManager.Instance.HideLoader();
             UIManager.Instance.DisplayMessagePanel("Internet connection not available.", null);
             return false;
         }

@@ -136,7 +136,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 
 	private void Start()
     {
-		if (UIManager.Instance.lobbyPanel.selectedGameType == GameType.Texas)
+		if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
 		{
 			gameSocket = UIManager.Instance.socketManager.Socket;
 		}
@@ -1108,7 +1108,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		GameObject chipsObj = Instantiate (txtBetAmount.transform.parent.gameObject) as GameObject;
 		// The clone's label is set before BetAmount is cleared, because clearing it also hides the
 		// source chip.
-		chipsObj.GetComponentInChildren<Text> ().text = MyExtension.ConvertToCommaSeparatedValue (BetAmount);
+		chipsObj.GetComponentInChildren<Text> (true).text = MyExtension.ConvertToCommaSeparatedValue (BetAmount);
 		BetAmount = 0;
 		instantiatedObjectsList.Add (chipsObj);
 		chipsObj.transform.SetParent (UIManager.Instance.texasGamePanel.cardsParentForInstantiatedCards, false);

@@ -64,6 +64,8 @@ public class TableRowObject : Singleton<TableRowObject> {
 				+ "/" + MyExtension.ConvertToCommaSeparatedValue(tableProperties.bigBlind);
 		}
 
+		// The list's hide filters ran before these details came; they are applied again now.
+		UIManager.Instance.lobbyPanel.OnHideTableToggleValueChanged();
 	}
 
 	public void GetTableInfo()

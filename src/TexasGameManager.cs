@@ -304,9 +304,14 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         LobbyPanel lobbyPanel = UIManager.Instance.lobbyPanel;
 
-        // Cash games subscribe with the lobby's blinds and buy-in range. Sit-and-go joins with the
-        // stake chosen in the tournament panel. Both answer in OnSubscribeRoomDone.
-        if (UIManager.Instance.lobbyPanel.selectedTournamentType == TournamentType.CashGame)
+        // A room picked from the list is subscribed by its id; other cash games subscribe with the
+        // lobby's blinds and buy-in range. Sit-and-go joins with the stake chosen in the tournament
+        // panel. All answer in OnSubscribeRoomDone.
+        if (UIManager.Instance.lobbyPanel.selectedTournamentType == TournamentType.CashGame && !string.IsNullOrEmpty(Constants.Poker.TableId))
+        {
+            PokerAPIManager.Instance.SubscribeRoom(Constants.Poker.TableId, Constants.Player.PlayerInfo.id, lobbyPanel.gameType, OnSubscribeRoomDone);
+        }
+        else if (UIManager.Instance.lobbyPanel.selectedTournamentType == TournamentType.CashGame)
         {
             PokerAPIManager.Instance.DirectSubscribeRoom(lobbyPanel.selectedGameType, lobbyPanel.smallBlind,
                 lobbyPanel.bigBlind, lobbyPanel.limitType,
@@ -389,6 +394,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
         Constants.Poker.GameId = Constants.Poker.TableId = string.Empty;
         Constants.Poker.GameNumber = Constants.Poker.TableNumber = txtGameId.text = txtTableId.text = string.Empty;
         UIManager.Instance.historyPanel.OnGameDisable();
+        HistoryManager.GetInstance().ResetHistory();
         DestroyAllInstantiatedObjects();
 
         // Undo the own-player rotation before clearing seats, so the next table starts from the
@@ -504,6 +510,17 @@ public class TexasGameManager : Singleton<TexasGameManager>
             }
 
             FireSetPlayerStatus();
+
+            // The server has reported the seated players: a watcher gets the free seats' buttons
+            // back (DisableSeat closed them all) to take one with the buy-in panel.
+            List<Button> seatBtnList = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? seatButtonsList : OMASeatButtonsList;
+            List<PokerPlayer> plrsList = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList;
+            for (int i = 0; !HasJoinedRoom && i < seatBtnList.Count && i < UIManager.Instance.lobbyPanel.totalSeat; i++)
+            {
+                seatBtnList[i].gameObject.SetActive(!plrsList[i].gameObject.activeSelf);
+                seatBtnList[i].interactable = true;
+                seatBtnList[i].GetComponentInChildren<Animator>(true).gameObject.SetActive(true);
+            }
 
             if (!string.IsNullOrEmpty(response.result.nextTurnPlayerId))
             {
@@ -1515,6 +1532,9 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         if (GetPlayerById(playerInfo.id) != null)
         {
+            // A seat already shown (a resubscribe) takes the server's stack again, from which the
+            // history replay then takes this round's bets.
+            GetPlayerById(playerInfo.id).BuyInAmount = (long)playerInfo.chips;
             return;
         }
 
@@ -1668,6 +1688,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 }
                 else
                 {
+                    seatButtonsList[seatIndex].gameObject.SetActive(!HasJoinedRoom);
                     seatButtonsList[seatIndex].interactable = !HasJoinedRoom;
                     seatButtonsList[seatIndex].GetComponentInChildren<Animator>(true).gameObject
                         .SetActive(!HasJoinedRoom);
@@ -1702,6 +1723,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 }
                 else
                 {
+                    OMASeatButtonsList[seatIndex].gameObject.SetActive(!HasJoinedRoom);
                     OMASeatButtonsList[seatIndex].interactable = !HasJoinedRoom;
                     OMASeatButtonsList[seatIndex].GetComponentInChildren<Animator>(true).gameObject
                         .SetActive(!HasJoinedRoom);
@@ -2160,7 +2182,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     {
         sidePotImageList.ForEach(obj =>
         {
-            obj.GetComponentInChildren<Text>().text = string.Empty;
+            obj.GetComponentInChildren<Text>(true).text = string.Empty;
             obj.Close();
         });
     }
@@ -2671,7 +2693,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
         yield return new WaitForSeconds(0.5f);
         foreach (RoundComplete.SPR obj in round.sidePot)
         {
-            sidePotImageList[obj.sidePotPlayerSeatIndex].GetComponentInChildren<Text>().text =
+            sidePotImageList[obj.sidePotPlayerSeatIndex].GetComponentInChildren<Text>(true).text =
                 obj.sidePotAmount.ConvertToCommaSeparatedValue();
             sidePotImageList[obj.sidePotPlayerSeatIndex].gameObject.SetActive(obj.sidePotAmount > 0);
         }

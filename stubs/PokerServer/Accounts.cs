@@ -74,7 +74,6 @@ namespace PokerServer
         private readonly List<Account> accounts = new List<Account>();
         private readonly Dictionary<string, byte[]> pictures = new Dictionary<string, byte[]>();
         private int nextId = 1;
-        private int nextPicture = 1;
 
         #endregion
 
@@ -125,8 +124,9 @@ namespace PokerServer
         /// <summary>Keeps a PNG for the account and gives its path under the base URL.</summary>
         public string SavePicture(Account account, byte[] png)
         {
-            // A new name each time, so a fresh upload never reads as the old picture.
-            string file = account.Id + "_" + (nextPicture++).ToString(CultureInfo.InvariantCulture) + ".png";
+            // One file a player, the name the client's profile form gives it: the client fetches its
+            // known path again after an upload.
+            string file = account.Id + "_profile.png";
             pictures[file] = png;
             return "uploads/" + file;
         }

@@ -74,10 +74,11 @@ namespace PokerServer
             accounts.Add("demo_user", "123456", "demo_user@example.com", "Demo", "User", "9876543210", "Male", 100000);
             accounts.Add("demo_user2", "123456", "demo_user2@example.com", "Second", "Player", "9876543211", "Female", 10000);
 
-            stakes.Add(new long[] { 5, 10 });
-            stakes.Add(new long[] { 10, 20 });
+            // Not in order: the lobby sorts them.
             stakes.Add(new long[] { 25, 50 });
+            stakes.Add(new long[] { 5, 10 });
             stakes.Add(new long[] { 50, 100 });
+            stakes.Add(new long[] { 10, 20 });
 
             sngStakes.Add(new SngStake { Buyin = 100, FirstPayOut = 300, SecondPayOut = 180, ThirdPayOut = 120, SmallBlind = 10, BigBlind = 20 });
             sngStakes.Add(new SngStake { Buyin = 500, FirstPayOut = 1500, SecondPayOut = 900, ThirdPayOut = 600, SmallBlind = 25, BigBlind = 50 });
