@@ -268,12 +268,11 @@ namespace UnityEngine
                 StopCoroutines(behaviour);
                 Disable(behaviour);
             }
+            // Every child, even one that the OnDisable above has just hidden: each enabled behaviour
+            // below gets its OnDisable (Disable skips those that never had OnEnable).
             foreach (Transform child in go.transform.children.ToArray())
             {
-                if (child.gameObject.activeSelf)
-                {
-                    Deactivate(child.gameObject);
-                }
+                Deactivate(child.gameObject);
             }
         }
 
