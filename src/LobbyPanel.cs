@@ -615,6 +615,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
         lp.selectedMaxBuyinAmount = maxBuyinAmount;
         lp.selectedLimitGameType = limitType;
         lp.totalSeat = seat;
+        lp.gameType = selectedGameType;
 
         // Chips are deducted locally as soon as the table panel opens, before any server reply.
         // OnUpdateChips later redraws the balance from the same PlayerInfo.chips value.
