@@ -202,11 +202,10 @@ namespace Host
             // A button (a field, or a button object of that name in the component's object) is tapped
             // as a finger would.
             FieldInfo field = target.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Button button = field != null ? field.GetValue(target) as Button : null;
-            if (field == null && target.GetType().GetMethod(member, BindingFlags.Instance | BindingFlags.Public) == null)
-            {
-                button = FindButton(target.transform, member);
-            }
+            List<MethodInfo> methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .Where(m => m.Name == member).ToList();
+            Button button = field != null ? field.GetValue(target) as Button
+                : methods.Count == 0 ? FindButton(target.transform, member) : null;
             if (button != null)
             {
                 EnsureUsable(button, member);
@@ -214,8 +213,6 @@ namespace Host
                 return;
             }
 
-            List<MethodInfo> methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .Where(m => m.Name == member).ToList();
             if (methods.Count == 0)
             {
                 throw new MissingMethodException(target.GetType().Name, member);
@@ -292,46 +289,24 @@ namespace Host
         {
             string[] words = rest.Split(new[] { ' ' }, 2);
             string value = words.Length > 1 ? words[1].Trim() : string.Empty;
-            Component target;
-            string member;
-            Resolve(words[0], out target, out member);
+            Selectable control = ControlField<Selectable>(words[0]);
+            EnsureUsable(control, words[0]);
 
-            FieldInfo field = target.GetType().GetField(member, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            PropertyInfo property = field == null ? target.GetType().GetProperty(member, BindingFlags.Instance | BindingFlags.Public) : null;
-            if (field == null && property == null)
+            if (control is Toggle)
             {
-                throw new MissingFieldException(target.GetType().Name, member);
+                ((Toggle)control).isOn = (bool)Convert(value, typeof(bool));
             }
-            object current = field != null ? field.GetValue(target) : property.GetValue(target);
-
-            if (current is Selectable)
+            else if (control is Slider)
             {
-                EnsureUsable((Selectable)current, words[0]);
+                ((Slider)control).value = (float)Convert(value, typeof(float));
             }
-
-            if (current is Toggle)
+            else if (control is Dropdown)
             {
-                ((Toggle)current).isOn = (bool)Convert(value, typeof(bool));
-            }
-            else if (current is Slider)
-            {
-                ((Slider)current).value = (float)Convert(value, typeof(float));
-            }
-            else if (current is Dropdown)
-            {
-                ((Dropdown)current).value = (int)Convert(value, typeof(int));
-            }
-            else if (current is InputField)
-            {
-                ((InputField)current).text = value;
-            }
-            else if (field != null)
-            {
-                field.SetValue(target, Convert(value, field.FieldType));
+                ((Dropdown)control).value = (int)Convert(value, typeof(int));
             }
             else
             {
-                property.SetValue(target, Convert(value, property.PropertyType));
+                throw new ArgumentException(words[0] + " is not a toggle, slider or dropdown");
             }
         }
 
@@ -377,7 +352,7 @@ namespace Host
         /// <summary>
         /// A component type by name (or full name): the game's own first, then the engine's.
         /// </summary>
-        public static Type FindType(string name)
+        private static Type FindType(string name)
         {
             Assembly[] assemblies = { typeof(UIManager).Assembly, typeof(GameObject).Assembly };
             foreach (Assembly assembly in assemblies)
@@ -450,7 +425,7 @@ namespace Host
         /// <summary>
         /// Whitespace-separated JSON values: {"a": 1} [2, 3] "text" 4.
         /// </summary>
-        public static List<string> SplitJsonValues(string text)
+        private static List<string> SplitJsonValues(string text)
         {
             List<string> values = new List<string>();
             int depth = 0;

@@ -15,7 +15,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// Registers and builds the scenes. Tests call BuildMain (after EngineLoop.Reset) to get "Main 1".
+    /// Registers the scenes; the host and the tests load them by name or index.
     /// </summary>
     public static class Scenes
     {
@@ -39,25 +39,10 @@ namespace Host
         /// </summary>
         public static void Register()
         {
-            SceneManager.RegisterScene(LoadingSceneName, 0, BuildLoading);
-            SceneManager.RegisterScene(MainSceneName, 1, () => BuildMain());
-        }
-
-        /// <summary>
-        /// The loading scene: one object with LoadingScene, which opens "Main 1" after 3 seconds.
-        /// </summary>
-        public static void BuildLoading()
-        {
-            GameObject loading = new GameObject("LoadingScene");
-            loading.AddComponent<LoadingScene>();
-        }
-
-        /// <summary>
-        /// Builds "Main 1" in the current scene and wakes it (UIManager connects in its Awake).
-        /// </summary>
-        public static UIManager BuildMain()
-        {
-            return new MainSceneBuilder().Build();
+            // Loading: one object with LoadingScene, which opens "Main 1" after 3 seconds. "Main 1" wakes
+            // when built (UIManager connects in its Awake).
+            SceneManager.RegisterScene(LoadingSceneName, 0, () => new GameObject("LoadingScene").AddComponent<LoadingScene>());
+            SceneManager.RegisterScene(MainSceneName, 1, () => new MainSceneBuilder().Build());
         }
 
         /// <summary>
@@ -342,7 +327,7 @@ namespace Host
 
         #region Build
 
-        public UIManager Build()
+        public void Build()
         {
             _blank = NewSprite("blank");
             _defaultProfile = NewSprite("defaultProfile");
@@ -404,8 +389,6 @@ namespace Host
                     root.SetActive(true);
                 }
             }
-
-            return ui;
         }
 
         /// <summary>
@@ -748,7 +731,7 @@ namespace Host
         {
             foreach (string group in ToggleGroups)
             {
-                foreach (Component owner in Owners(group.Split(':')[0]))
+                foreach (Component owner in Owners(group))
                 {
                     List<Toggle> toggles = Fields(group).Select(f => (Toggle)FieldOf(owner, f)).ToList();
                     foreach (Toggle toggle in toggles)
@@ -945,9 +928,10 @@ namespace Host
             return value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null);
         }
 
-        private IEnumerable<Component> Owners(string typeAndMember)
+        /// <summary>The scene's components of the type that a table row names.</summary>
+        private IEnumerable<Component> Owners(string spec)
         {
-            string typeName = typeAndMember.Split('.')[0].Trim();
+            string typeName = Type(spec);
             return _built.Where(b => b.GetType().Name == typeName).ToList();
         }
 

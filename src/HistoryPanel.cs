@@ -16,40 +16,36 @@ public class HistoryPanel : MonoBehaviour
 
     #endregion
 
-    #region Private Data Members
+    #region Setter/Getter Methods
 
     /// <summary>
-    /// The table's socket while the log listens to it; null otherwise.
+    /// The connection's namespaces that tables use: Texas, Omaha and sit-and-go.
     /// </summary>
-    private Socket _gameSocket;
+    private Socket[] TableSockets
+    {
+        get
+        {
+            UIManager ui = UIManager.Instance;
+            return new Socket[] { ui.socketManager.Socket, ui.omahaSocket, ui.texasTournamentSocket };
+        }
+    }
 
     #endregion
 
     #region Public Methods
 
     /// <summary>
-    /// Starts logging the actions broadcast at the table, on the socket the table listens to (the
-    /// same choice as the table's: by game type, and the tournament socket for a sit-and-go).
+    /// Starts logging the actions broadcast at the table. It listens on each of the connection's
+    /// table namespaces ("/", "/omaha", "/tournament"); only the table's own sends actions, and
+    /// the log keeps only those of players seated at the table. Off before On, so never twice.
     /// </summary>
     public void TurnBroadcastOn()
     {
-        TurnBroadcastOff();
-
-        if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
+        foreach (Socket socket in TableSockets)
         {
-            _gameSocket = UIManager.Instance.socketManager.Socket;
+            socket.Off("PlayerAction", OnPlayerActionReceived);
+            socket.On("PlayerAction", OnPlayerActionReceived);
         }
-        else
-        {
-            _gameSocket = UIManager.Instance.omahaSocket;
-        }
-
-        if (UIManager.Instance.lobbyPanel.selectedTournamentType == TournamentType.Sng)
-        {
-            _gameSocket = UIManager.Instance.texasTournamentSocket;
-        }
-
-        _gameSocket.On("PlayerAction", OnPlayerActionReceived);
     }
 
     /// <summary>
@@ -57,7 +53,10 @@ public class HistoryPanel : MonoBehaviour
     /// </summary>
     public void OnGameDisable()
     {
-        TurnBroadcastOff();
+        foreach (Socket socket in TableSockets)
+        {
+            socket.Off("PlayerAction", OnPlayerActionReceived);
+        }
         txtHistory.text = string.Empty;
     }
 
@@ -95,15 +94,6 @@ public class HistoryPanel : MonoBehaviour
     #endregion
 
     #region Private Methods
-
-    private void TurnBroadcastOff()
-    {
-        if (_gameSocket != null)
-        {
-            _gameSocket.Off("PlayerAction", OnPlayerActionReceived);
-            _gameSocket = null;
-        }
-    }
 
     private void AddLog(string line)
     {

@@ -16,7 +16,7 @@ public class JSON_Object
     /// <summary>
     /// Keeps "<", ">" and non-ASCII letters as they are in the written text.
     /// </summary>
-    internal static readonly JsonSerializerOptions WriteOptions = new JsonSerializerOptions
+    private static readonly JsonSerializerOptions WriteOptions = new JsonSerializerOptions
     {
         Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
     };
@@ -131,12 +131,18 @@ public class JSON_Object
     /// </summary>
     public long getLong(string key)
     {
-        JsonNode node;
-        if (!_json.TryGetPropertyValue(key, out node) || node == null)
+        string text = getString(key);
+        long whole;
+        if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
         {
-            return 0;
+            return whole;
         }
-        return NodeToLong(node);
+        double number;
+        if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+        {
+            return (long)number;
+        }
+        return 0;
     }
 
     /// <summary>
@@ -144,12 +150,7 @@ public class JSON_Object
     /// </summary>
     public JSON_Object getJSONObject(string key)
     {
-        JsonNode node;
-        if (!_json.TryGetPropertyValue(key, out node))
-        {
-            return null;
-        }
-        JsonObject json = node as JsonObject;
+        JsonObject json = _json[key] as JsonObject;
         return json == null ? null : new JSON_Object(json);
     }
 
@@ -176,34 +177,6 @@ public class JSON_Object
             return node.GetValue<string>();
         }
         return node.ToJsonString(WriteOptions);
-    }
-
-    internal static long NodeToLong(JsonNode node)
-    {
-        string text;
-        switch (node.GetValueKind())
-        {
-            case JsonValueKind.Number:
-                text = node.ToJsonString();
-                break;
-            case JsonValueKind.String:
-                text = node.GetValue<string>();
-                break;
-            default:
-                return 0;
-        }
-
-        long whole;
-        if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
-        {
-            return whole;
-        }
-        double number;
-        if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-        {
-            return (long)number;
-        }
-        return 0;
     }
 
     #endregion

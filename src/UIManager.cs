@@ -211,30 +211,26 @@ public class UIManager : Singleton<UIManager>
 
     public void OnConfirmationYesButtonTap()
     {
-        Action onYes = _onConfirmationYes;
-        CloseConfirmationPanel();
-
-        if (onYes != null)
-        {
-            onYes();
-        }
+        CloseConfirmationPanel(_onConfirmationYes);
     }
 
     public void OnConfirmationNoButtonTap()
     {
-        Action onNo = _onConfirmationNo;
-        CloseConfirmationPanel();
-
-        if (onNo != null)
-        {
-            onNo();
-        }
+        CloseConfirmationPanel(_onConfirmationNo);
     }
 
-    private void CloseConfirmationPanel()
+    /// <summary>
+    /// Closes the box, then runs the chosen action (which may open the box again).
+    /// </summary>
+    private void CloseConfirmationPanel(Action chosen)
     {
         _onConfirmationYes = _onConfirmationNo = null;
         confirmationPanel.SetActive(false);
+
+        if (chosen != null)
+        {
+            chosen();
+        }
     }
 
     #endregion

@@ -320,6 +320,8 @@ namespace Tests
                     Assert.Equal(1, raised);
                     Assert.Equal("14,500", game.UI.lobbyPanel.txtTotalChips.text);
                     Assert.False(game.UI.inAppPanel.gameObject.activeSelf);
+                    // The table shows the raised balance too.
+                    game.TickUntil(() => game.UI.texasGamePanel.txtTotalChips.text.Contains("14,500"));
                 }
                 finally
                 {

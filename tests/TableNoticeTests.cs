@@ -54,31 +54,6 @@ namespace Tests
 
                 game.Run("tap TexasGameManager.btnChips");
                 Assert.True(game.UI.inAppPanel.gameObject.activeSelf);
-                // A granted request raises the balance shown at the table.
-                game.Run("tap InAppPanel.btnRequest0", "tap UIManager.OnConfirmationYesButtonTap");
-                game.TickUntil(() => table.txtTotalChips.text.Contains("100,950"));
-            }
-        }
-
-        [Fact]
-        public void RoomClosingNoticesShowAndRevertPointPaysTheSeatBack()
-        {
-            using (Game game = new Game())
-            {
-                TexasGameManager table = SitAtCashTable(game);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table, 1000);
-
-                Emit(game, "RoomToCloseOneHour");
-                Assert.Equal("Room will be close in next one hour.", game.Message);
-                game.Run("tap UIManager.OnMessageOkButtonTap");
-                Emit(game, "RoomToCloseHalfHour");
-                Assert.Equal("Room will be close in next half hour", game.Message);
-                game.Run("tap UIManager.OnMessageOkButtonTap");
-
-                long stack = bob.BuyInAmount;
-                Emit(game, "RevertPoint", "{\"amount\":30,\"winnerSeatIndex\":" + Seat(table, bob) + "}");
-                game.TickUntil(() => bob.BuyInAmount == stack + 30);
-                Assert.Equal((stack + 30).ToString("N0"), bob.txtOtherPlayerBuyinAmount.text);
             }
         }
 
@@ -140,13 +115,18 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Pause clears the bets, resume replays them with the server's stacks. On the flop, right
+        /// after the player's bet, the replay shows only this round's bet (not the blinds) and the
+        /// board stays dealt.
+        /// </summary>
         [Fact]
-        public void PauseClearsTheBetsAndResumeReplaysThemWithTheSameStacks()
+        public void PauseClearsTheBetsAndResumeReplaysOnlyThisRoundsBets()
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table, 1000);
+                TexasGameManager table = SitAtCashTable(game, 500);
+                PokerPlayer bob = SeatBobAndWaitForTurn(game, table);
                 PokerPlayer own = table.GetOwnPlayer();
                 string before = Bets(own, bob);
 
@@ -159,21 +139,7 @@ namespace Tests
                 game.Tick(0.2f);
                 Assert.Equal(before, Bets(own, bob));
                 Assert.True(table.betPanel.gameObject.activeSelf);
-            }
-        }
 
-        /// <summary>
-        /// On the flop, right after the player's bet: the replay shows only this round's bet (not
-        /// the blinds), the stacks stay the server's and the board stays dealt.
-        /// </summary>
-        [Fact]
-        public void ResumeInALaterRoundReplaysOnlyThatRoundsBets()
-        {
-            using (Game game = new Game())
-            {
-                TexasGameManager table = SitAtCashTable(game, 500);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table, 1000);
-                PokerPlayer own = table.GetOwnPlayer();
                 game.Run(table.betPanel.btnCheck.gameObject.activeSelf ? "tap BetPanel.btnCheck" : "tap BetPanel.btnCall");
                 game.TickUntil(() => table.CurrentRound == PokerGameRound.Flop && table.betPanel.gameObject.activeSelf, 15);
                 table.betPanel.sliderRaise.value = 40;
@@ -189,18 +155,32 @@ namespace Tests
         }
 
         /// <summary>
-        /// Side pots sit at their seats after the round; each winner is paid from the pot named,
-        /// a badge keeps what its payout and rake leave and hides at 0; the next hand clears them.
+        /// The room closing notices; RevertPoint pays a seat back. Side pots sit at their seats after
+        /// the round; each winner is paid from the pot named, a badge keeps what its payout and rake
+        /// leave and hides at 0; the next hand clears them.
         /// </summary>
         [Fact]
-        public void SidePotsShowAndArePaidToTheirWinners()
+        public void ServerNoticesShowAndRevertPointAndSidePotsPayTheSeats()
         {
             using (Game game = new Game())
             {
                 TexasGameManager table = SitAtCashTable(game);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table, 1000);
+                PokerPlayer bob = SeatBobAndWaitForTurn(game, table);
                 PokerPlayer own = table.GetOwnPlayer();
                 int ownSeat = Seat(table, own), bobSeat = Seat(table, bob);
+
+                Emit(game, "RoomToCloseOneHour");
+                Assert.Equal("Room will be close in next one hour.", game.Message);
+                game.Run("tap UIManager.OnMessageOkButtonTap");
+                Emit(game, "RoomToCloseHalfHour");
+                Assert.Equal("Room will be close in next half hour", game.Message);
+                game.Run("tap UIManager.OnMessageOkButtonTap");
+
+                long stack = bob.BuyInAmount;
+                Emit(game, "RevertPoint", "{\"amount\":30,\"winnerSeatIndex\":" + bobSeat + "}");
+                game.TickUntil(() => bob.BuyInAmount == stack + 30);
+                Assert.Equal((stack + 30).ToString("N0"), bob.txtOtherPlayerBuyinAmount.text);
+
                 long ownStack = own.BuyInAmount, bobStack = bob.BuyInAmount;
 
                 Emit(game, "RoundComplete", "{\"roundStarted\":\"Flop\",\"cards\":[\"2S\",\"3S\",\"4S\"],\"potAmount\":1000,\"mainPot\":300," +
@@ -277,10 +257,10 @@ namespace Tests
             return table;
         }
 
-        /// <summary>Seats bob and runs the first hand up to the player's turn.</summary>
-        private static PokerPlayer SeatBobAndWaitForTurn(Game game, TexasGameManager table, long chips)
+        /// <summary>Seats bob (1,000 chips) and runs the first hand up to the player's turn.</summary>
+        private static PokerPlayer SeatBobAndWaitForTurn(Game game, TexasGameManager table)
         {
-            game.Run("seat bob " + chips);
+            game.Run("seat bob 1000");
             game.TickUntil(() => table.betPanel.gameObject.activeSelf);
             return table.playersList.First(p => p.gameObject.activeSelf && p.txtName.text == "bob");
         }

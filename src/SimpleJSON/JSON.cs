@@ -3,8 +3,8 @@ using System.Text.Json;
 namespace SimpleJSON
 {
     /// <summary>
-    /// Reads JSON text into a tree of JSONNode: objects as JSONClass, arrays as JSONArray, other
-    /// values as JSONData.
+    /// Reads JSON text into a tree of JSONNode: arrays as JSONArray, anything else (an object or a
+    /// value) as JSONData holding its JSON text.
     /// </summary>
     public static class JSON
     {
@@ -21,23 +21,13 @@ namespace SimpleJSON
 
         private static JSONNode ToNode(JsonElement aElement)
         {
-            switch (aElement.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    JSONClass jsonClass = new JSONClass();
-                    foreach (JsonProperty property in aElement.EnumerateObject())
-                        jsonClass.Add(property.Name, ToNode(property.Value));
-                    return jsonClass;
-                case JsonValueKind.Array:
-                    JSONArray jsonArray = new JSONArray();
-                    foreach (JsonElement item in aElement.EnumerateArray())
-                        jsonArray.Add(null, ToNode(item));
-                    return jsonArray;
-                case JsonValueKind.String:
-                    return new JSONData(aElement.GetString(), true);
-                default:
-                    return new JSONData(aElement.GetRawText(), false);
-            }
+            if (aElement.ValueKind != JsonValueKind.Array)
+                return new JSONData(aElement.GetRawText());
+
+            JSONArray jsonArray = new JSONArray();
+            foreach (JsonElement item in aElement.EnumerateArray())
+                jsonArray.Add(null, ToNode(item));
+            return jsonArray;
         }
     }
 }

@@ -1,23 +1,20 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace SimpleJSON
 {
     /// <summary>
-    /// Leading byte of each node in the binary form that Serialize writes.
+    /// Leading byte of an array in the binary form that JSONArray.Serialize writes.
     /// </summary>
     public enum JSONBinaryTag
     {
-        Array = 1,
-        Class = 2,
-        Value = 3
+        Array = 1
     }
 
     /// <summary>
-    /// A node of a parsed JSON tree: JSONClass (object), JSONArray, JSONData (string, number, bool
-    /// or null) or JSONLazyCreator (a place that is not there). The members here are what a node
-    /// without children answers; the containers override them.
+    /// A node of a parsed JSON tree: JSONArray, JSONData (an object or a value, as its text) or
+    /// JSONLazyCreator (a place that is not there). The members here are what a node without
+    /// children answers; JSONArray overrides them.
     /// </summary>
     public class JSONNode
     {
@@ -64,14 +61,6 @@ namespace SimpleJSON
         #region Output
 
         /// <summary>
-        /// The node's JSON text.
-        /// </summary>
-        public override string ToString()
-        {
-            return "JSONNode";
-        }
-
-        /// <summary>
         /// The node's JSON text over several lines, each indented by aPrefix and more.
         /// </summary>
         public virtual string ToString(string aPrefix)
@@ -81,52 +70,6 @@ namespace SimpleJSON
 
         public virtual void Serialize(BinaryWriter aWriter)
         {
-        }
-
-        /// <summary>
-        /// A string's characters as they go between the quotes of a JSON string.
-        /// </summary>
-        internal static string Escape(string aText)
-        {
-            StringBuilder result = new StringBuilder();
-            foreach (char c in aText)
-            {
-                switch (c)
-                {
-                    case '\\':
-                        result.Append("\\\\");
-                        break;
-                    case '\"':
-                        result.Append("\\\"");
-                        break;
-                    case '\n':
-                        result.Append("\\n");
-                        break;
-                    case '\r':
-                        result.Append("\\r");
-                        break;
-                    case '\t':
-                        result.Append("\\t");
-                        break;
-                    case '\b':
-                        result.Append("\\b");
-                        break;
-                    case '\f':
-                        result.Append("\\f");
-                        break;
-                    default:
-                        if (c < ' ')
-                        {
-                            result.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            result.Append(c);
-                        }
-                        break;
-                }
-            }
-            return result.ToString();
         }
 
         #endregion

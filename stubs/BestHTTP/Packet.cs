@@ -1,5 +1,8 @@
 // Stand-in for BestHTTP's Socket.IO Packet: one event or acknowledgement as it came over the wire,
 // its JSON payload ["EventName",arg1,...] for an event and [arg1,...] for an ack.
+using System.Collections.Generic;
+using BestHTTP.JSON;
+
 namespace BestHTTP.SocketIO
 {
     /// <summary>A received Socket.IO packet.</summary>
@@ -50,6 +53,24 @@ namespace BestHTTP.SocketIO
             }
 
             return result;
+        }
+
+        #endregion
+
+        #region Internal Methods
+
+        /// <summary>The JSON payload of an event: ["EventName",arg1,...].</summary>
+        internal static string EventPayload(string eventName, object[] args)
+        {
+            List<object> payload = new List<object>();
+            payload.Add(eventName);
+
+            if (args != null)
+            {
+                payload.AddRange(args);
+            }
+
+            return Json.Encode(payload);
         }
 
         #endregion

@@ -3,7 +3,6 @@
 // server's acknowledgement. Handlers run on the main thread when the manager dispatches.
 using System;
 using System.Collections.Generic;
-using BestHTTP.JSON;
 using BestHTTP.SocketIO.Events;
 
 namespace BestHTTP.SocketIO
@@ -24,12 +23,6 @@ namespace BestHTTP.SocketIO
         }
 
         #region Properties
-
-        /// <summary>The manager whose connection this socket uses.</summary>
-        public SocketManager Manager
-        {
-            get { return _manager; }
-        }
 
         /// <summary>The namespace, e.g. "/" or "/omaha".</summary>
         public string Namespace
@@ -72,15 +65,7 @@ namespace BestHTTP.SocketIO
         /// <summary>Sends an event; callback gets the server's acknowledgement.</summary>
         public void Emit(string eventName, SocketIOAckCallback callback, params object[] args)
         {
-            List<object> payload = new List<object>();
-            payload.Add(eventName);
-
-            if (args != null)
-            {
-                payload.AddRange(args);
-            }
-
-            _manager.QueueFromClient(this, eventName, Json.Encode(payload), callback);
+            _manager.QueueFromClient(this, eventName, Packet.EventPayload(eventName, args), callback);
         }
 
         /// <summary>Sends an event without asking for an acknowledgement.</summary>
@@ -92,6 +77,12 @@ namespace BestHTTP.SocketIO
         #endregion
 
         #region Internal Methods
+
+        /// <summary>Runs the handlers of an event the client raises itself ("connect", "disconnect", "error").</summary>
+        internal void Raise(string eventName, params object[] args)
+        {
+            Raise(eventName, new Packet(Packet.EventPayload(eventName, args), true), args);
+        }
 
         /// <summary>Runs the handlers of an event; one that throws is logged and the next still runs.</summary>
         internal void Raise(string eventName, Packet packet, object[] args)

@@ -215,15 +215,7 @@ namespace BestHTTP.SocketIO
         /// <summary>An event from the server (ServerConnection.Send); handled at the next dispatch.</summary>
         internal void QueueFromServer(ServerConnection connection, string nsp, string eventName, object[] args)
         {
-            List<object> payload = new List<object>();
-            payload.Add(eventName);
-
-            if (args != null)
-            {
-                payload.AddRange(args);
-            }
-
-            string json = Json.Encode(payload);
+            string json = Packet.EventPayload(eventName, args);
 
             lock (sync)
             {
@@ -271,7 +263,7 @@ namespace BestHTTP.SocketIO
 
                     foreach (Socket socket in new List<Socket>(_sockets.Values))
                     {
-                        socket.Raise("error", new Packet(Json.Encode(new object[] { "error", message }), true), new object[] { message });
+                        socket.Raise("error", message);
                     }
 
                     return;
@@ -301,7 +293,7 @@ namespace BestHTTP.SocketIO
                 if (!socket.IsOpen && _state == States.Open)
                 {
                     socket.IsOpen = true;
-                    socket.Raise("connect", new Packet(Json.Encode(new object[] { "connect" }), true), new object[0]);
+                    socket.Raise("connect");
                 }
             }
         }
@@ -429,7 +421,7 @@ namespace BestHTTP.SocketIO
             foreach (Socket socket in new List<Socket>(_sockets.Values))
             {
                 socket.IsOpen = false;
-                socket.Raise("disconnect", new Packet(Json.Encode(new object[] { "disconnect" }), true), new object[0]);
+                socket.Raise("disconnect");
             }
 
             CallServer(() => server.OnDisconnect(connection));

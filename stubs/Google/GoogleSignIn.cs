@@ -40,20 +40,13 @@ namespace Google
         /// <summary>A failed sign-in, with the reason.</summary>
         public class SignInException : Exception
         {
-            public SignInException(GoogleSignInStatusCode status, string message) : base(message)
-            {
-                Status = status;
-            }
-
-            public GoogleSignInStatusCode Status { get; private set; }
+            public GoogleSignInStatusCode Status { get; }
         }
     }
 
     /// <summary>Why a sign-in failed.</summary>
     public enum GoogleSignInStatusCode
     {
-        Canceled,
-        Error
     }
 
     /// <summary>The settings of a sign-in.</summary>
@@ -67,11 +60,11 @@ namespace Google
     /// <summary>A signed-in account.</summary>
     public class GoogleSignInUser
     {
-        public string DisplayName { get; internal set; }
-        public string Email { get; internal set; }
-        public string GivenName { get; internal set; }
-        public string IdToken { get; internal set; }
-        public Uri ImageUrl { get; internal set; }
-        public string UserId { get; internal set; }
+        public string DisplayName { get; }
+        public string Email { get; }
+        public string GivenName { get; }
+        public string IdToken { get; }
+        public Uri ImageUrl { get; }
+        public string UserId { get; }
     }
 }

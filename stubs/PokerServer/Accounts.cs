@@ -21,31 +21,6 @@ namespace PokerServer
         /// <summary>A path under the server's base URL ("uploads/&lt;file&gt;"), or "" when none.</summary>
         public string ProfilePic = string.Empty;
         public string Token = string.Empty;
-        public string CreatedAt;
-        public string UpdatedAt;
-
-        /// <summary>The player object of the login and profile responses.</summary>
-        public Dictionary<string, object> ToPlayer()
-        {
-            return new Dictionary<string, object>
-            {
-                { "id", Id },
-                { "username", Username },
-                { "email", Email },
-                { "firstname", Firstname },
-                { "lastname", Lastname },
-                { "mobile", Mobile },
-                { "gender", Gender },
-                { "chips", Chips },
-                { "profilePic", ProfilePic },
-                { "status", "active" },
-                { "activationCode", string.Empty },
-                { "createdAt", CreatedAt },
-                { "updatedAt", UpdatedAt },
-                { "socketId", string.Empty },
-                { "token", Token }
-            };
-        }
 
         /// <summary>The profile that a table sends with each seated player.</summary>
         public Dictionary<string, object> ToProfile()
@@ -61,6 +36,16 @@ namespace PokerServer
                 { "gender", Gender },
                 { "profilePic", ProfilePic }
             };
+        }
+
+        /// <summary>The player object of the login and profile responses: the profile with chips, status and token.</summary>
+        public Dictionary<string, object> ToPlayer()
+        {
+            Dictionary<string, object> player = ToProfile();
+            player["chips"] = Chips;
+            player["status"] = "active";
+            player["token"] = Token;
+            return player;
         }
     }
 
@@ -79,27 +64,11 @@ namespace PokerServer
 
         #region Methods
 
-        /// <summary>Makes an account; the caller has checked that username and email are free.</summary>
-        public Account Add(string username, string password, string email, string firstname, string lastname,
-            string mobile, string gender, long chips)
+        /// <summary>Numbers a new account and keeps it; the caller has checked that username and email are free.</summary>
+        public void Add(Account account)
         {
-            string now = Now();
-            Account account = new Account
-            {
-                Id = "player" + (nextId++).ToString(CultureInfo.InvariantCulture),
-                Username = username,
-                Password = password,
-                Email = email,
-                Firstname = firstname,
-                Lastname = lastname,
-                Mobile = mobile,
-                Gender = gender,
-                Chips = chips,
-                CreatedAt = now,
-                UpdatedAt = now
-            };
+            account.Id = "player" + (nextId++).ToString(CultureInfo.InvariantCulture);
             accounts.Add(account);
-            return account;
         }
 
         public Account FindById(string id)
@@ -136,11 +105,6 @@ namespace PokerServer
         {
             byte[] png;
             return pictures.TryGetValue(file, out png) ? png : null;
-        }
-
-        public static string Now()
-        {
-            return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
         }
 
         #endregion

@@ -71,8 +71,10 @@ namespace PokerServer
 
         private void Seed()
         {
-            accounts.Add("demo_user", "123456", "demo_user@example.com", "Demo", "User", "9876543210", "Male", 100000);
-            accounts.Add("demo_user2", "123456", "demo_user2@example.com", "Second", "Player", "9876543211", "Female", 10000);
+            accounts.Add(new Account { Username = "demo_user", Password = "123456", Email = "demo_user@example.com", Firstname = "Demo",
+                Lastname = "User", Mobile = "9876543210", Gender = "Male", Chips = 100000 });
+            accounts.Add(new Account { Username = "demo_user2", Password = "123456", Email = "demo_user2@example.com", Firstname = "Second",
+                Lastname = "Player", Mobile = "9876543211", Gender = "Female", Chips = 10000 });
 
             // Not in order: the lobby sorts them.
             stakes.Add(new long[] { 25, 50 });
@@ -84,30 +86,19 @@ namespace PokerServer
             sngStakes.Add(new SngStake { Buyin = 500, FirstPayOut = 1500, SecondPayOut = 900, ThirdPayOut = 600, SmallBlind = 25, BigBlind = 50 });
             sngStakes.Add(new SngStake { Buyin = 1000, FirstPayOut = 3000, SecondPayOut = 1800, ThirdPayOut = 1200, SmallBlind = 50, BigBlind = 100 });
 
-            AddTable("Texas Regular", "texas", "Regular", false, 5, 10, 9, 50, 500);
-            AddTable("Texas Limit", "texas", "Regular", true, 10, 20, 9, 100, 1000);
-            AddTable("Texas Fast", "texas", "Fast", false, 25, 50, 5, 250, 2500);
-            AddTable("Omaha Regular", "omaha", "Regular", false, 5, 10, 9, 50, 500);
-            AddTable("Omaha Fast", "omaha", "Fast", false, 10, 20, 5, 100, 1000);
+            AddTable(new Table(this, random, 9) { Name = "Texas Regular", SmallBlind = 5, BigBlind = 10, MinBuyIn = 50, MaxBuyIn = 500 });
+            AddTable(new Table(this, random, 9) { Name = "Texas Limit", IsLimit = true, SmallBlind = 10, BigBlind = 20, MinBuyIn = 100, MaxBuyIn = 1000 });
+            AddTable(new Table(this, random, 5) { Name = "Texas Fast", Speed = "Fast", SmallBlind = 25, BigBlind = 50, MinBuyIn = 250, MaxBuyIn = 2500 });
+            AddTable(new Table(this, random, 9) { Name = "Omaha Regular", GameType = "omaha", SmallBlind = 5, BigBlind = 10, MinBuyIn = 50, MaxBuyIn = 500 });
+            AddTable(new Table(this, random, 5) { Name = "Omaha Fast", GameType = "omaha", Speed = "Fast", SmallBlind = 10, BigBlind = 20, MinBuyIn = 100, MaxBuyIn = 1000 });
         }
 
-        private Table AddTable(string name, string gameType, string speed, bool isLimit, long smallBlind, long bigBlind,
-            int maxPlayers, long minBuyIn, long maxBuyIn)
+        /// <summary>Numbers a new table and keeps it.</summary>
+        private Table AddTable(Table table)
         {
             int number = nextTable++;
-            Table table = new Table(this, random, maxPlayers)
-            {
-                Id = "room" + number.ToString(CultureInfo.InvariantCulture),
-                TableNumber = (1000 + number).ToString(CultureInfo.InvariantCulture),
-                Name = name,
-                GameType = gameType,
-                Speed = speed,
-                IsLimit = isLimit,
-                SmallBlind = smallBlind,
-                BigBlind = bigBlind,
-                MinBuyIn = minBuyIn,
-                MaxBuyIn = maxBuyIn
-            };
+            table.Id = "room" + number.ToString(CultureInfo.InvariantCulture);
+            table.TableNumber = (1000 + number).ToString(CultureInfo.InvariantCulture);
             tables.Add(table);
             return table;
         }
@@ -135,15 +126,11 @@ namespace PokerServer
 
                 foreach (Table table in tables.ToArray())
                 {
-                    table.Subscribers.RemoveAll(s => s.Connection == connection);
+                    table.Unsubscribe(connection);
                     Seat seat = account != null ? table.SeatOf(account.Id) : null;
                     if (seat != null && !connections.Any(c => AccountOf(c) == account))
                     {
                         table.Leave(seat, null);
-                    }
-                    else
-                    {
-                        table.Unsubscribe(connection);
                     }
                 }
 
@@ -340,88 +327,25 @@ namespace PokerServer
         #endregion
     }
 
-    /// <summary>Reads values out of a decoded JSON object.</summary>
+    /// <summary>Reads values out of a decoded JSON object (Json.Decode: strings, doubles, bools); a missing key gives "", 0 or false.</summary>
     internal static class Args
     {
-        public static bool Has(Dictionary<string, object> data, string key)
-        {
-            return data.ContainsKey(key);
-        }
-
         public static string Str(Dictionary<string, object> data, string key)
         {
             object value;
-            if (!data.TryGetValue(key, out value) || value == null)
-            {
-                return string.Empty;
-            }
-
-            if (value is string)
-            {
-                return (string)value;
-            }
-
-            if (value is bool)
-            {
-                return (bool)value ? "true" : "false";
-            }
-
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
-        }
-
-        public static double Num(Dictionary<string, object> data, string key)
-        {
-            object value;
-            if (!data.TryGetValue(key, out value) || value == null)
-            {
-                return 0;
-            }
-
-            if (value is bool)
-            {
-                return (bool)value ? 1 : 0;
-            }
-
-            if (value is string)
-            {
-                double parsed;
-                return double.TryParse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed) ? parsed : 0;
-            }
-
-            try
-            {
-                return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-            }
-            catch (Exception)
-            {
-                return 0;
-            }
+            return data.TryGetValue(key, out value) && value != null ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
         }
 
         public static long Long(Dictionary<string, object> data, string key)
         {
-            return (long)Num(data, key);
+            object value;
+            return data.TryGetValue(key, out value) && value != null ? (long)Convert.ToDouble(value, CultureInfo.InvariantCulture) : 0;
         }
 
         public static bool Bool(Dictionary<string, object> data, string key)
         {
             object value;
-            if (!data.TryGetValue(key, out value) || value == null)
-            {
-                return false;
-            }
-
-            if (value is bool)
-            {
-                return (bool)value;
-            }
-
-            if (value is string)
-            {
-                return ((string)value).Equals("true", StringComparison.OrdinalIgnoreCase);
-            }
-
-            return Num(data, key) != 0;
+            return data.TryGetValue(key, out value) && value != null && Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
     }
 }

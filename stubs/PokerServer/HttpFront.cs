@@ -1,6 +1,6 @@
 // Stands in for the game's server's HTTP side, on loopback at the socket's port: GET uploads/<file>
-// gives a saved profile picture, POST (or PUT) player/updateProfile takes the profile form
-// (multipart, or URL-encoded when it carries no file) and answers {status, message, result: player}.
+// gives a saved profile picture, POST player/updateProfile takes the profile form (multipart, with
+// its picture) and answers {status, message, result: player}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,7 +90,7 @@ namespace PokerServer
                     return;
                 }
             }
-            else if ((request.HttpMethod == "POST" || request.HttpMethod == "PUT") && path == "player/updateProfile")
+            else if (request.HttpMethod == "POST" && path == "player/updateProfile")
             {
                 byte[] body;
                 using (MemoryStream stream = new MemoryStream())
@@ -101,16 +101,7 @@ namespace PokerServer
 
                 Dictionary<string, string> fields = new Dictionary<string, string>();
                 Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
-                string contentType = request.ContentType ?? string.Empty;
-
-                if (contentType.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
-                {
-                    ParseMultipart(body, Boundary(contentType), fields, files);
-                }
-                else
-                {
-                    ParseUrlEncoded(Encoding.UTF8.GetString(body), fields);
-                }
+                ParseMultipart(body, HeaderValue(request.ContentType ?? string.Empty, "boundary"), fields, files);
 
                 byte[] picture;
                 files.TryGetValue("profilePic", out picture);
@@ -135,22 +126,11 @@ namespace PokerServer
 
         #region Form parsing
 
-        private static string Boundary(string contentType)
-        {
-            Match match = Regex.Match(contentType, "boundary=(\"([^\"]*)\"|[^;\\s]+)", RegexOptions.IgnoreCase);
-            if (!match.Success)
-            {
-                return string.Empty;
-            }
-
-            return match.Groups[2].Success ? match.Groups[2].Value : match.Groups[1].Value;
-        }
-
         /// <summary>Text parts go to fields, parts with a filename to files, by their names.</summary>
         private static void ParseMultipart(byte[] body, string boundary, Dictionary<string, string> fields,
             Dictionary<string, byte[]> files)
         {
-            if (boundary.Length == 0)
+            if (boundary == null)
             {
                 return;
             }
@@ -210,7 +190,7 @@ namespace PokerServer
             }
         }
 
-        /// <summary>A Content-Disposition parameter, quoted or not; null when absent.</summary>
+        /// <summary>A header parameter (a part's name or filename, the form's boundary), quoted or not; null when absent.</summary>
         private static string HeaderValue(string headers, string parameter)
         {
             Match match = Regex.Match(headers, "[;\\s]" + parameter + "=(\"([^\"]*)\"|[^;\\s]+)", RegexOptions.IgnoreCase);
@@ -220,22 +200,6 @@ namespace PokerServer
             }
 
             return match.Groups[2].Success ? match.Groups[2].Value : match.Groups[1].Value;
-        }
-
-        private static void ParseUrlEncoded(string text, Dictionary<string, string> fields)
-        {
-            foreach (string pair in text.Split('&'))
-            {
-                if (pair.Length == 0)
-                {
-                    continue;
-                }
-
-                int equals = pair.IndexOf('=');
-                string key = equals < 0 ? pair : pair.Substring(0, equals);
-                string value = equals < 0 ? string.Empty : pair.Substring(equals + 1);
-                fields[WebUtility.UrlDecode(key)] = WebUtility.UrlDecode(value);
-            }
         }
 
         private static int IndexOf(byte[] data, byte[] pattern, int from)

@@ -31,8 +31,8 @@ namespace PokerServer
                 case "CreateRoom": CreateRoom(connection, data, ack); break;
                 case "SubscribeRoom": SubscribeRoom(connection, nsp, data, ack); break;
                 case "JoinRoom": JoinRoom(connection, nsp, data, ack); break;
-                case "LeaveRoom": LeaveRoom(connection, data, ack); break;
-                case "UnSubscribeRoom": UnsubscribeRoom(connection, data, ack); break;
+                case "LeaveRoom": LeaveRoom(connection, data, ack, false); break;
+                case "UnSubscribeRoom": LeaveRoom(connection, data, ack, true); break;
                 case "PlayerAction": PlayerAction(connection, data, ack); break;
                 case "Chat": Chat(data, ack); break;
                 case "Tip": Tip(connection, nsp, data, ack); break;
@@ -86,6 +86,14 @@ namespace PokerServer
             return tables.FirstOrDefault(t => t.Id == roomId);
         }
 
+        /// <summary>The room that the request names, and the seat there of its player (null when either is missing).</summary>
+        private Seat SeatAt(ServerConnection connection, Dictionary<string, object> data, out Table table)
+        {
+            Account account = PlayerOf(connection, data);
+            table = FindTable(Args.Str(data, "roomId"));
+            return table != null && account != null ? table.SeatOf(account.Id) : null;
+        }
+
         #endregion
 
         #region Account
@@ -110,8 +118,12 @@ namespace PokerServer
             }
             else
             {
-                accounts.Add(username, password, email, Args.Str(data, "firstname"), Args.Str(data, "lastname"),
-                    Args.Str(data, "mobile"), Args.Str(data, "gender"), AccountStore.NewAccountChips);
+                accounts.Add(new Account
+                {
+                    Username = username, Password = password, Email = email, Firstname = Args.Str(data, "firstname"),
+                    Lastname = Args.Str(data, "lastname"), Mobile = Args.Str(data, "mobile"), Gender = Args.Str(data, "gender"),
+                    Chips = AccountStore.NewAccountChips
+                });
                 Reply(ack, Ok("Registration successful. You can login now."));
             }
         }
@@ -164,7 +176,6 @@ namespace PokerServer
             else
             {
                 account.Password = newPassword;
-                account.UpdatedAt = AccountStore.Now();
                 Reply(ack, Ok("Password changed successfully."));
             }
         }
@@ -193,7 +204,7 @@ namespace PokerServer
                 }
             }
 
-            Reply(ack, ApplyProfile(account, key => Args.Has(data, key) ? Args.Str(data, key) : null, picture));
+            Reply(ack, ApplyProfile(account, key => data.ContainsKey(key) ? Args.Str(data, key) : null, picture));
         }
 
         /// <summary>Updates the fields given (null: not given) and the picture; the response object.</summary>
@@ -233,7 +244,6 @@ namespace PokerServer
                 account.ProfilePic = accounts.SavePicture(account, picture);
             }
 
-            account.UpdatedAt = AccountStore.Now();
             return Ok("Profile updated successfully.", account.ToPlayer());
         }
 
@@ -329,18 +339,19 @@ namespace PokerServer
                 return;
             }
 
-            string gameType = Args.Str(data, "gametype").ToLowerInvariant();
-            if (gameType != "texas" && gameType != "omaha")
-            {
-                gameType = ((ConnectionState)connection.Tag).ListedGameType;
-            }
-
-            string speed = string.Equals(Args.Str(data, "type"), "Fast", StringComparison.OrdinalIgnoreCase) ? "Fast" : "Regular";
-            long bigBlind = Math.Max(Args.Long(data, "bigBlind"), smallBlind);
             int maxPlayers = (int)Args.Long(data, "maxPlayers");
-            Table table = AddTable(name, gameType, speed, Args.Bool(data, "isLimitGame"), smallBlind, bigBlind,
-                maxPlayers > 0 ? maxPlayers : 9, Args.Long(data, "minBuyIn"), Args.Long(data, "maxBuyIn"));
-            table.MinPlayers = Math.Max(2, (int)Args.Long(data, "minPlayers"));
+            AddTable(new Table(this, random, maxPlayers > 0 ? maxPlayers : 9)
+            {
+                Name = name,
+                GameType = ((ConnectionState)connection.Tag).ListedGameType,
+                Speed = string.Equals(Args.Str(data, "type"), "Fast", StringComparison.OrdinalIgnoreCase) ? "Fast" : "Regular",
+                IsLimit = Args.Bool(data, "isLimitGame"),
+                SmallBlind = smallBlind,
+                BigBlind = Math.Max(Args.Long(data, "bigBlind"), smallBlind),
+                MinBuyIn = Args.Long(data, "minBuyIn"),
+                MaxBuyIn = Args.Long(data, "maxBuyIn"),
+                MinPlayers = Math.Max(2, (int)Args.Long(data, "minPlayers"))
+            });
             Reply(ack, Ok("Table created successfully."));
         }
 
@@ -390,8 +401,11 @@ namespace PokerServer
                 {
                     string title = (gameType == "omaha" ? "Omaha " : "Texas ") + smallBlind.ToString(CultureInfo.InvariantCulture) +
                                    "/" + bigBlind.ToString(CultureInfo.InvariantCulture);
-                    table = AddTable(title, gameType, "Regular", isLimit, smallBlind, bigBlind, seats,
-                        Args.Long(data, "byInAmountMin"), Args.Long(data, "byInAmountMax"));
+                    table = AddTable(new Table(this, random, seats)
+                    {
+                        Name = title, GameType = gameType, IsLimit = isLimit, SmallBlind = smallBlind, BigBlind = bigBlind,
+                        MinBuyIn = Args.Long(data, "byInAmountMin"), MaxBuyIn = Args.Long(data, "byInAmountMax")
+                    });
                 }
             }
 
@@ -477,49 +491,31 @@ namespace PokerServer
             }
         }
 
-        /// <summary>The leaver's ack goes first; PlayerLeft goes to the others only (the ack closes the leaver's table).</summary>
-        private void LeaveRoom(ServerConnection connection, Dictionary<string, object> data, Action<object[]> ack)
+        /// <summary>
+        /// A player seated there leaves: the ack goes first, PlayerLeft to the others only (the ack closes the
+        /// leaver's table). UnSubscribeRoom also stops watching.
+        /// </summary>
+        private void LeaveRoom(ServerConnection connection, Dictionary<string, object> data, Action<object[]> ack, bool unsubscribe)
         {
-            Account account = PlayerOf(connection, data);
-            Table table = FindTable(Args.Str(data, "roomId"));
-            Seat seat = table != null && account != null ? table.SeatOf(account.Id) : null;
+            Table table;
+            Seat seat = SeatAt(connection, data, out table);
 
-            Reply(ack, Ok("You have left the room."));
+            Reply(ack, Ok(unsubscribe ? "You have unsubscribed from the room." : "You have left the room."));
             if (seat != null)
             {
                 table.Leave(seat, connection);
             }
-        }
 
-        /// <summary>Stops watching; a player still seated there leaves too.</summary>
-        private void UnsubscribeRoom(ServerConnection connection, Dictionary<string, object> data, Action<object[]> ack)
-        {
-            Account account = PlayerOf(connection, data);
-            Table table = FindTable(Args.Str(data, "roomId"));
-
-            Reply(ack, Ok("You have unsubscribed from the room."));
-            if (table != null)
+            if (unsubscribe && table != null)
             {
-                Seat seat = account != null ? table.SeatOf(account.Id) : null;
-                if (seat != null)
-                {
-                    table.Leave(seat, connection);
-                }
-
                 table.Unsubscribe(connection);
             }
         }
 
         private void PlayerAction(ServerConnection connection, Dictionary<string, object> data, Action<object[]> ack)
         {
-            Account account = PlayerOf(connection, data);
-            Table table = FindTable(Args.Str(data, "roomId"));
-            if (table == null && account != null)
-            {
-                table = tables.FirstOrDefault(t => t.SeatOf(account.Id) != null);
-            }
-
-            Seat seat = table != null && account != null ? table.SeatOf(account.Id) : null;
+            Table table;
+            Seat seat = SeatAt(connection, data, out table);
             if (seat == null)
             {
                 Reply(ack, Fail("You are not seated at this table."));
@@ -541,10 +537,7 @@ namespace PokerServer
             }
 
             Reply(ack, Ok(string.Empty));
-            foreach (Subscriber subscriber in table.Subscribers.ToArray())
-            {
-                subscriber.Connection.Send(subscriber.Nsp, "Chat", data);
-            }
+            table.Emit("Chat", new object[] { data });
         }
 
         /// <summary>Taken from the account's chips, only on the namespace the player watches the table through; echoed to the table.</summary>
@@ -581,9 +574,8 @@ namespace PokerServer
 
         private void UpdateAutoBuyin(ServerConnection connection, Dictionary<string, object> data, Action<object[]> ack)
         {
-            Account account = PlayerOf(connection, data);
-            Table table = FindTable(Args.Str(data, "roomId"));
-            Seat seat = table != null && account != null ? table.SeatOf(account.Id) : null;
+            Table table;
+            Seat seat = SeatAt(connection, data, out table);
             if (seat == null)
             {
                 Reply(ack, Fail("You are not seated at this table."));
@@ -641,9 +633,11 @@ namespace PokerServer
                                                      t.SeatOf(account.Id) == null && t.FreeSeat() >= 0);
             if (table == null)
             {
-                table = AddTable("Sit & Go " + stake.Buyin.ToString(CultureInfo.InvariantCulture), "texas", "Regular", false,
-                    stake.SmallBlind, stake.BigBlind, 6, stake.Buyin, stake.Buyin);
-                table.Stake = stake;
+                table = AddTable(new Table(this, random, 6)
+                {
+                    Name = "Sit & Go " + stake.Buyin.ToString(CultureInfo.InvariantCulture), SmallBlind = stake.SmallBlind,
+                    BigBlind = stake.BigBlind, MinBuyIn = stake.Buyin, MaxBuyIn = stake.Buyin, Stake = stake
+                });
             }
 
             account.Chips -= stake.Buyin;

@@ -119,7 +119,7 @@ namespace PokerServer
         public bool Started;
         public bool Finished;
         public Seat[] Seats;
-        public readonly List<Subscriber> Subscribers = new List<Subscriber>();
+        private readonly List<Subscriber> subscribers = new List<Subscriber>();
 
         private readonly GameServer server;
         private readonly Random random;
@@ -209,7 +209,7 @@ namespace PokerServer
 
         public Subscriber SubscriberOf(ServerConnection connection)
         {
-            return Subscribers.Find(s => s.Connection == connection);
+            return subscribers.Find(s => s.Connection == connection);
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace PokerServer
             if (subscriber == null)
             {
                 subscriber = new Subscriber { Connection = connection, Nsp = nsp };
-                Subscribers.Add(subscriber);
+                subscribers.Add(subscriber);
             }
             else if (moveNamespace)
             {
@@ -235,7 +235,7 @@ namespace PokerServer
 
         public void Unsubscribe(ServerConnection connection)
         {
-            Subscribers.RemoveAll(s => s.Connection == connection);
+            subscribers.RemoveAll(s => s.Connection == connection);
             CheckAbandoned();
         }
 
@@ -262,18 +262,12 @@ namespace PokerServer
                 }
             }
 
-            RemoveSeat(seat.Index, except);
+            RemoveSeat(seat, except);
         }
 
-        private void RemoveSeat(int index, ServerConnection except)
+        private void RemoveSeat(Seat seat, ServerConnection except)
         {
-            Seat seat = Seats[index];
-            if (seat == null)
-            {
-                return;
-            }
-
-            Seats[index] = null;
+            Seats[seat.Index] = null;
             bool running = HandRunning;
             if (running && seat.IsLive)
             {
@@ -289,7 +283,7 @@ namespace PokerServer
                 {
                     FinishByFold();
                 }
-                else if (phase == Phase.Betting && turn == index)
+                else if (phase == Phase.Betting && turn == seat.Index)
                 {
                     ContinueBetting();
                 }
@@ -301,7 +295,7 @@ namespace PokerServer
         /// <summary>A sit-and-go with no human seated and nobody watching is closed.</summary>
         private void CheckAbandoned()
         {
-            if (IsSng && !HasHuman && Subscribers.Count == 0)
+            if (IsSng && !HasHuman && subscribers.Count == 0)
             {
                 Finished = true;
                 phase = Phase.Over;
@@ -316,7 +310,7 @@ namespace PokerServer
         /// <summary>Sends an event (room id, payload) to every watcher on its namespace.</summary>
         public void Broadcast(string eventName, object payload, ServerConnection except = null)
         {
-            foreach (Subscriber subscriber in Subscribers.ToArray())
+            foreach (Subscriber subscriber in subscribers.ToArray())
             {
                 if (subscriber.Connection != except)
                 {
@@ -328,7 +322,7 @@ namespace PokerServer
         /// <summary>Sends an event with the arguments given to every watcher.</summary>
         public void Emit(string eventName, object[] args)
         {
-            foreach (Subscriber subscriber in Subscribers.ToArray())
+            foreach (Subscriber subscriber in subscribers.ToArray())
             {
                 subscriber.Connection.Send(subscriber.Nsp, eventName, args);
             }
@@ -336,13 +330,7 @@ namespace PokerServer
 
         public void BroadcastPlayerInfo(Seat seat, ServerConnection except = null)
         {
-            foreach (Subscriber subscriber in Subscribers.ToArray())
-            {
-                if (subscriber.Connection != except)
-                {
-                    subscriber.Connection.Send(subscriber.Nsp, "PlayerInfo", Id, PlayerInfo(seat));
-                }
-            }
+            Broadcast("PlayerInfo", PlayerInfo(seat), except);
         }
 
         /// <summary>PlayerInfo of every seated player, to one watcher.</summary>
@@ -358,19 +346,11 @@ namespace PokerServer
         {
             bool running = HandRunning && seat.InHand;
             string status = !running ? "None" : seat.Folded ? "Fold" : seat.AllIn ? "Allin" : "Playing";
-            Dictionary<string, object> profile = seat.Account != null
-                ? seat.Account.ToProfile()
-                : new Dictionary<string, object>
-                {
-                    { "id", seat.PlayerId },
-                    { "firstname", seat.Name },
-                    { "lastname", string.Empty },
-                    { "username", seat.Name },
-                    { "email", string.Empty },
-                    { "mobile", string.Empty },
-                    { "gender", string.Empty },
-                    { "profilePic", string.Empty }
-                };
+            Account account = seat.Account ?? new Account
+            {
+                Id = seat.PlayerId, Firstname = seat.Name, Lastname = string.Empty, Username = seat.Name, Email = string.Empty,
+                Mobile = string.Empty, Gender = string.Empty
+            };
 
             return new Dictionary<string, object>
             {
@@ -384,8 +364,8 @@ namespace PokerServer
                 { "seatIndex", seat.Index },
                 { "cards", Cards(running ? seat.Cards : new List<string>()) },
                 { "status", status },
-                { "profilePic", seat.Account != null ? seat.Account.ProfilePic : string.Empty },
-                { "player", profile }
+                { "profilePic", account.ProfilePic },
+                { "player", account.ToProfile() }
             };
         }
 
@@ -508,7 +488,7 @@ namespace PokerServer
             }
 
             // Stand-in opponents play only while a human sits or watches.
-            bool someoneThere = HasHuman || Subscribers.Count > 0;
+            bool someoneThere = HasHuman || subscribers.Count > 0;
             return someoneThere && Seats.Count(s => s != null && s.Stack > 0) >= 2;
         }
 
@@ -837,11 +817,6 @@ namespace PokerServer
         /// <summary>Chips that nobody could match go back to the one who put them in.</summary>
         private void RefundUncalled()
         {
-            if (contributions.Count == 0)
-            {
-                return;
-            }
-
             List<KeyValuePair<string, long>> ordered = contributions.OrderByDescending(kv => kv.Value).ToList();
             long excess = ordered[0].Value - (ordered.Count > 1 ? ordered[1].Value : 0);
             Seat seat = SeatOf(ordered[0].Key);
@@ -867,18 +842,8 @@ namespace PokerServer
 
         private void FinishByFold()
         {
-            List<Seat> live = LiveSeats();
-            if (live.Count == 0)
-            {
-                // Everyone left: the hand ends with nobody to pay.
-                pot = 0;
-                phase = Phase.Pause;
-                timer = 0;
-                turn = -1;
-                return;
-            }
-
-            Award(live[0], Evaluate(live[0]));
+            Seat winner = LiveSeats()[0];
+            Award(winner, Evaluate(winner));
         }
 
         private void Award(Seat winner, HandResult hand)
@@ -930,7 +895,7 @@ namespace PokerServer
             foreach (Seat seat in Seats.Where(s => s != null && s.IsLive && !s.IsOpponent))
             {
                 HandResult hand = Evaluate(seat);
-                foreach (Subscriber subscriber in Subscribers.Where(s => s.Account == seat.Account).ToArray())
+                foreach (Subscriber subscriber in subscribers.Where(s => s.Account == seat.Account).ToArray())
                 {
                     subscriber.Connection.Send(subscriber.Nsp, "PlayerHandInfo", HandJson(seat, hand));
                 }
@@ -966,11 +931,11 @@ namespace PokerServer
                 if (IsSng)
                 {
                     busted.Add(seat);
-                    RemoveSeat(seat.Index, null);
+                    RemoveSeat(seat, null);
                 }
                 else if (seat.IsOpponent)
                 {
-                    RemoveSeat(seat.Index, null);
+                    RemoveSeat(seat, null);
                 }
                 else if (seat.AutoBuyin > 0 && seat.Account.Chips >= seat.AutoBuyin)
                 {

@@ -62,18 +62,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys every object (DontDestroyOnLoad ones too), clears coroutines, pending work and keys, and sets
-        /// Time, Application and the input focus back. Registered scenes and PlayerPrefs stay.
+        /// Destroys every object, clears coroutines, pending work and keys, and sets Time, Application and the
+        /// input focus back. Registered scenes and PlayerPrefs stay.
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in AllObjects.ToArray())
-            {
-                if (!go.destroyed && ReferenceEquals(go.transform.parentInternal, null))
-                {
-                    DestroyNow(go);
-                }
-            }
+            DestroyAll();
             AllObjects.Clear();
             AllComponents.Clear();
             Coroutines.Clear();
@@ -94,14 +88,9 @@ namespace UnityEngine
             foreach (Component component in AllComponents.ToArray())
             {
                 MonoBehaviour behaviour = component as MonoBehaviour;
-                if (behaviour == null || !behaviour.isActiveAndEnabled)
+                if (behaviour != null && behaviour.isActiveAndEnabled)
                 {
-                    continue;
-                }
-                System.Reflection.MethodInfo method = Messages.Find(behaviour.GetType(), "OnApplicationPause", 1);
-                if (method != null)
-                {
-                    Messages.Invoke(behaviour, method, new object[] { paused });
+                    Messages.Call(behaviour, "OnApplicationPause", paused);
                 }
             }
         }
@@ -148,14 +137,9 @@ namespace UnityEngine
             foreach (Component component in AllComponents.ToArray())
             {
                 MonoBehaviour behaviour = component as MonoBehaviour;
-                if (behaviour == null || !behaviour.started || !behaviour.isActiveAndEnabled)
+                if (behaviour != null && behaviour.started && behaviour.isActiveAndEnabled)
                 {
-                    continue;
-                }
-                System.Reflection.MethodInfo update = Messages.Find(behaviour.GetType(), "Update", 0);
-                if (update != null)
-                {
-                    Messages.Invoke(behaviour, update, null);
+                    Messages.Call(behaviour, "Update");
                 }
             }
         }
@@ -200,6 +184,22 @@ namespace UnityEngine
         internal static void RunNextFrame(Action action)
         {
             nextFrameActions.Add(new KeyValuePair<int, Action>(Time.frameCountInternal, action));
+        }
+
+        /// <summary>
+        /// The object's activeInHierarchy may have changed (was: its value before): Activate or Deactivate when it did.
+        /// </summary>
+        internal static void ActiveChanged(GameObject go, bool was)
+        {
+            bool now = go.activeInHierarchy;
+            if (!was && now)
+            {
+                Activate(go);
+            }
+            else if (was && !now)
+            {
+                Deactivate(go);
+            }
         }
 
         /// <summary>
@@ -337,6 +337,20 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
+        /// <summary>
+        /// Destroys every root object, and so every object, at once.
+        /// </summary>
+        internal static void DestroyAll()
+        {
+            foreach (GameObject go in AllObjects.ToArray())
+            {
+                if (!go.destroyed && ReferenceEquals(go.transform.parentInternal, null))
+                {
+                    DestroyNow(go);
+                }
+            }
+        }
+
         private static void DestroyTree(GameObject go)
         {
             foreach (Component component in go.components.ToArray())
@@ -400,7 +414,6 @@ namespace UnityEngine
     #region Input
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Return = 13,
         Escape = 27,

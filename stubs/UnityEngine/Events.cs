@@ -91,8 +91,7 @@ namespace UnityEngine.Events
             Object unityObject = value as Object;
             if (!ReferenceEquals(unityObject, null))
             {
-                Object clone;
-                return map.TryGetValue(unityObject, out clone) ? clone : value;
+                return Cloner.CloneOf(unityObject, map);
             }
             Delegate listener = value as Delegate;
             if (listener != null)
@@ -142,16 +141,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in listeners.ToArray())
@@ -185,16 +174,6 @@ namespace UnityEngine.Events
             {
                 listeners.Add((UnityAction<T0>)single);
             }
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
         }
 
         public void Invoke(T0 arg0)

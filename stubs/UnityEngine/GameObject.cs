@@ -16,7 +16,6 @@ namespace UnityEngine
         #region Data Members
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfInternal = true;
-        internal bool dontDestroyOnLoad;
         private readonly Transform _transform;
         private string _tag = "Untagged";
         #endregion
@@ -82,15 +81,7 @@ namespace UnityEngine
             }
             bool was = activeInHierarchy;
             activeSelfInternal = value;
-            bool now = activeInHierarchy;
-            if (!was && now)
-            {
-                EngineLoop.Activate(this);
-            }
-            else if (was && !now)
-            {
-                EngineLoop.Deactivate(this);
-            }
+            EngineLoop.ActiveChanged(this, was);
         }
         #endregion
 
@@ -157,35 +148,28 @@ namespace UnityEngine
         /// </summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            List<T> found = new List<T>();
-            Collect(this, includeInactive, found);
-            return found.Count > 0 ? found[0] : default(T);
-        }
-
-        private static bool Collect<T>(GameObject go, bool includeInactive, List<T> found)
-        {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!includeInactive && !activeInHierarchy)
             {
-                return false;
+                return default(T);
             }
-            foreach (Component component in go.components)
+            T found = GetComponent<T>();
+            if (found != null)
             {
-                if (!component.destroyed && component is T)
+                return found;
+            }
+            foreach (Transform child in _transform.children.ToArray())
+            {
+                if (!child.destroyed)
                 {
-                    found.Add((T)(object)component);
-                    return true;
+                    found = child.gameObjectInternal.GetComponentInChildren<T>(includeInactive);
+                    if (found != null)
+                    {
+                        return found;
+                    }
                 }
             }
-            foreach (Transform child in go._transform.children.ToArray())
-            {
-                if (!child.destroyed && Collect(child.gameObjectInternal, includeInactive, found))
-                {
-                    return true;
-                }
-            }
-            return false;
+            return default(T);
         }
-
         #endregion
 
         #region Messages
@@ -284,35 +268,11 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentInternal; }
-            set { SetParent(value, true); }
-        }
-
-        internal Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (!ReferenceEquals(t.parentInternal, null))
-                {
-                    t = t.parentInternal;
-                }
-                return t;
-            }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
         }
 
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
         }
 
         /// <summary>
@@ -344,27 +304,14 @@ namespace UnityEngine
                 rotation = worldRotation;
                 localScale = ReferenceEquals(parentInternal, null) ? worldScale : Divide(worldScale, parentInternal.lossyScale);
             }
-            bool now = gameObjectInternal.activeInHierarchy;
-            if (!was && now)
-            {
-                EngineLoop.Activate(gameObjectInternal);
-            }
-            else if (was && !now)
-            {
-                EngineLoop.Deactivate(gameObjectInternal);
-            }
+            EngineLoop.ActiveChanged(gameObjectInternal, was);
         }
 
         internal void SetParentInternal(Transform p)
         {
-            Transform old = parentInternal;
-            if (!ReferenceEquals(old, null))
+            if (!ReferenceEquals(parentInternal, null))
             {
-                old.children.Remove(this);
-                if (ReferenceEquals(p, null))
-                {
-                    gameObjectInternal.dontDestroyOnLoad = old.root.gameObjectInternal.dontDestroyOnLoad;
-                }
+                parentInternal.children.Remove(this);
             }
             parentInternal = p;
             if (!ReferenceEquals(p, null))
@@ -398,12 +345,6 @@ namespace UnityEngine
             set { _localPosition = value; }
         }
 
-        internal Quaternion localRotation
-        {
-            get { return _localRotation; }
-            set { _localRotation = value; }
-        }
-
         public Vector3 localScale
         {
             get { return _localScale; }
@@ -413,7 +354,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
@@ -464,7 +404,7 @@ namespace UnityEngine
             return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
         }
 
-        internal virtual void CopyLocalFrom(Transform source)
+        internal void CopyLocalFrom(Transform source)
         {
             _localPosition = source._localPosition;
             _localRotation = source._localRotation;
@@ -484,22 +424,12 @@ namespace UnityEngine
     /// </summary>
     public class RectTransform : Transform
     {
-        private Vector2 _sizeDelta = new Vector2(100f, 100f);
-
+        /// <summary>
+        /// Nothing is laid out here: every rect is 100 by 100.
+        /// </summary>
         public Vector2 sizeDelta
         {
-            get { return _sizeDelta; }
-            set { _sizeDelta = value; }
-        }
-
-        internal override void CopyLocalFrom(Transform source)
-        {
-            base.CopyLocalFrom(source);
-            RectTransform rect = source as RectTransform;
-            if (rect != null)
-            {
-                _sizeDelta = rect._sizeDelta;
-            }
+            get { return new Vector2(100f, 100f); }
         }
     }
     #endregion

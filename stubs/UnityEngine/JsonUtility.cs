@@ -54,7 +54,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo field in Cloner.SerializedFields(target.GetType()))
             {
-                if (typeof(Object).IsAssignableFrom(field.FieldType) || typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
+                if (IsEngineReference(field.FieldType))
                 {
                     continue;
                 }
@@ -79,6 +79,14 @@ namespace UnityEngine
             return target;
         }
 
+        /// <summary>
+        /// Engine objects and events: JSON neither sets nor makes them.
+        /// </summary>
+        private static bool IsEngineReference(Type type)
+        {
+            return typeof(Object).IsAssignableFrom(type) || typeof(Events.UnityEventBase).IsAssignableFrom(type);
+        }
+
         private static object NewEmpty(Type type, int depth)
         {
             if (type == typeof(string) || type.IsValueType)
@@ -94,8 +102,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in Cloner.SerializedFields(type))
                 {
-                    if (field.GetValue(instance) == null && !typeof(Object).IsAssignableFrom(field.FieldType)
-                        && !typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType))
+                    if (field.GetValue(instance) == null && !IsEngineReference(field.FieldType))
                     {
                         field.SetValue(instance, NewEmpty(field.FieldType, depth + 1));
                     }
@@ -131,7 +138,7 @@ namespace UnityEngine
                 {
                     return value.GetBoolean();
                 }
-            if (value.ValueKind == JsonValueKind.Number)
+                if (value.ValueKind == JsonValueKind.Number)
                 {
                     return value.GetDouble() != 0;
                 }

@@ -93,11 +93,6 @@ namespace UnityEngine
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            if (!gameObject.activeInHierarchy || destroyed)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-                return null;
-            }
             IEnumerator routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 1 ? new object[] { value } : null);
             return StartCoroutineNamed(routine, methodName);
         }
@@ -131,30 +126,6 @@ namespace UnityEngine
                     coroutine.done = true;
                 }
             }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine coroutine in EngineLoop.Coroutines)
-            {
-                if (ReferenceEquals(coroutine.owner, this) && coroutine.routine == routine)
-                {
-                    coroutine.done = true;
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.owner, this))
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this);
         }
         #endregion
     }
@@ -242,19 +213,17 @@ namespace UnityEngine
         #region Data Members
         internal readonly MonoBehaviour owner;
         internal readonly string methodName;
-        internal readonly IEnumerator routine;
         internal bool done;
         internal bool waitEndOfFrame;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private int resumeFrame;
         private double resumeTime;
-        private object waitOn;
+        private IAsyncWait waitOn;
         #endregion
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             this.owner = owner;
-            this.routine = routine;
             this.methodName = methodName;
             stack.Push(routine);
         }
@@ -270,13 +239,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                Coroutine other = waitOn as Coroutine;
-                if (other != null)
-                {
-                    return other.done;
-                }
-                IAsyncWait wait = waitOn as IAsyncWait;
-                return wait == null || wait.Finished;
+                return waitOn == null || waitOn.Finished;
             }
         }
 
@@ -344,9 +307,9 @@ namespace UnityEngine
             {
                 waitEndOfFrame = true;
             }
-            else if (instruction is Coroutine || instruction is IAsyncWait)
+            else
             {
-                waitOn = instruction;
+                waitOn = instruction as IAsyncWait;
             }
         }
     }
@@ -426,10 +389,13 @@ namespace UnityEngine
             }
         }
 
-        internal static object Call(MonoBehaviour target, string name)
+        /// <summary>
+        /// Calls the message of that name that takes these arguments, when the behaviour has one.
+        /// </summary>
+        internal static object Call(MonoBehaviour target, string name, params object[] args)
         {
-            MethodInfo method = Find(target.GetType(), name, 0);
-            return method == null ? null : Invoke(target, method, null);
+            MethodInfo method = Find(target.GetType(), name, args.Length);
+            return method == null ? null : Invoke(target, method, args);
         }
     }
     #endregion

@@ -182,9 +182,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Downloads a URL (http, https or file://) when made; a coroutine may yield it until isDone.
+    /// Downloads a URL (http, https or file://) when made; a coroutine may yield it until it is done.
     /// </summary>
-    public class WWW : IDisposable, IAsyncWait
+    public class WWW : IAsyncWait
     {
         private readonly string _url;
         private readonly WebTransfer transfer = new WebTransfer();
@@ -201,22 +201,12 @@ namespace UnityEngine
             get { return _url; }
         }
 
-        public bool isDone
-        {
-            get { return transfer.done; }
-        }
-
         /// <summary>
         /// Null on success; the failure, or "code reason" for an HTTP error status.
         /// </summary>
         public string error
         {
             get { return transfer.done ? transfer.error : null; }
-        }
-
-        public byte[] bytes
-        {
-            get { return transfer.done ? transfer.bytes : null; }
         }
 
         public string text
@@ -247,10 +237,6 @@ namespace UnityEngine
         bool IAsyncWait.Finished
         {
             get { return transfer.done; }
-        }
-
-        public void Dispose()
-        {
         }
     }
     #endregion
@@ -339,11 +325,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError
         {
             get { return isDone && transfer.networkError; }
-        }
-
-        public bool isHttpError
-        {
-            get { return isDone && !transfer.networkError && transfer.responseCode >= 400; }
         }
 
         public string error

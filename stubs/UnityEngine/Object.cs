@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: UnityEngine.Object (destroyed objects compare equal to null, Destroy, Instantiate,
-// FindObjectOfType, DontDestroyOnLoad) and the serialization attributes.
+// FindObjectOfType) and the serialization attributes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,22 +136,6 @@ namespace UnityEngine
         {
             Destroy(obj, 0f);
         }
-
-        /// <summary>
-        /// Keeps the object's root across scene loads.
-        /// </summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject;
-            if (go == null && target is Component)
-            {
-                go = ((Component)target).gameObject;
-            }
-            if (go != null)
-            {
-                go.transform.root.gameObject.dontDestroyOnLoad = true;
-            }
-        }
         #endregion
 
         #region Find
@@ -196,12 +180,6 @@ namespace UnityEngine
             }
             GameObject go = original as GameObject;
             Component component = original as Component;
-            if (go == null && component == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject source = go != null ? go : component.gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             List<KeyValuePair<GameObject, bool>> activeStates = new List<KeyValuePair<GameObject, bool>>();
@@ -290,7 +268,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized)
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         continue;
                     }
@@ -361,6 +339,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The clone of an object of the cloned tree; any other object itself.
+        /// </summary>
+        internal static Object CloneOf(Object original, Dictionary<Object, Object> map)
+        {
+            Object clone;
+            return map.TryGetValue(original, out clone) ? clone : original;
+        }
+
         private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null)
@@ -370,8 +357,7 @@ namespace UnityEngine
             Object unityObject = value as Object;
             if (!ReferenceEquals(unityObject, null))
             {
-                Object mapped;
-                return map.TryGetValue(unityObject, out mapped) ? mapped : unityObject;
+                return CloneOf(unityObject, map);
             }
             UnityEventBase unityEvent = value as UnityEventBase;
             if (unityEvent != null)

@@ -27,27 +27,11 @@ namespace UnityEngine.SceneManagement
         {
             get { return _buildIndex; }
         }
-
-        /// <summary>
-        /// The root objects of the scene (not DontDestroyOnLoad ones), in creation order.
-        /// </summary>
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.AllObjects)
-            {
-                if (!go.destroyed && ReferenceEquals(go.transform.parentInternal, null) && !go.dontDestroyOnLoad)
-                {
-                    roots.Add(go);
-                }
-            }
-            return roots.ToArray();
-        }
     }
 
     /// <summary>
-    /// Loads the scenes the host registered: a load destroys every object of the current scene (not
-    /// DontDestroyOnLoad ones) and calls the scene's build method.
+    /// Loads the scenes the host registered: a load destroys every object of the current scene and calls the
+    /// scene's build method.
     /// </summary>
     public static class SceneManager
     {
@@ -122,16 +106,7 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            return LoadSceneAsync(Find(sceneName, -1));
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(Find(null, sceneBuildIndex));
-        }
-
-        private static AsyncOperation LoadSceneAsync(SceneEntry entry)
-        {
+            SceneEntry entry = Find(sceneName, -1);
             if (entry == null)
             {
                 return null;
@@ -153,13 +128,7 @@ namespace UnityEngine.SceneManagement
 
         private static void Load(SceneEntry entry)
         {
-            foreach (GameObject go in EngineLoop.AllObjects.ToArray())
-            {
-                if (!go.destroyed && ReferenceEquals(go.transform.parentInternal, null) && !go.dontDestroyOnLoad)
-                {
-                    EngineLoop.DestroyNow(go);
-                }
-            }
+            EngineLoop.DestroyAll();
             active = entry;
             entry.build();
         }
@@ -185,7 +154,6 @@ namespace UnityEngine.SceneManagement
                 {
                     operations.Remove(operation);
                     Load(operation.entry);
-                    operation.progressInternal = 1f;
                     operation.doneInternal = true;
                 }
             }

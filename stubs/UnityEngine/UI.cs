@@ -112,7 +112,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
     #endregion
@@ -137,7 +136,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public bool isOn
@@ -183,7 +181,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public float minValue
@@ -257,7 +254,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit
         {
             get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
         }
 
         public Text textComponent
@@ -321,19 +317,10 @@ namespace UnityEngine.UI
             [SerializeField]
             private string m_Text;
 
-            [SerializeField]
-            private Sprite m_Image;
-
             public string text
             {
                 get { return m_Text; }
                 set { m_Text = value; }
-            }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
             }
         }
 
@@ -354,7 +341,6 @@ namespace UnityEngine.UI
         public DropdownEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public List<OptionData> options

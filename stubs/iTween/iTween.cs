@@ -23,7 +23,6 @@ public class iTween : MonoBehaviour
     private float _elapsed;
     private Vector3 _from;
     private Vector3 _to;
-    private bool _begun;
     #endregion
 
     #region Public Methods
@@ -69,14 +68,23 @@ public class iTween : MonoBehaviour
 
     #region Unity Methods
 
+    /// <summary>Takes the start value: Start comes before the first Update.</summary>
     void Start()
     {
-        Begin();
+        if (_kind == Kind.ScaleTo)
+        {
+            _from = transform.localScale;
+            _to = _value;
+        }
+        else
+        {
+            _from = transform.position;
+            _to = _kind == Kind.MoveBy ? _from + _value : _value;
+        }
     }
 
     void Update()
     {
-        Begin();
         _elapsed += Time.deltaTime;
 
         if (_time <= 0f || _elapsed >= _time)
@@ -104,28 +112,6 @@ public class iTween : MonoBehaviour
         tween._kind = kind;
         tween._value = value;
         tween._time = time;
-    }
-
-    /// <summary>Takes the start value once, when the tween starts running.</summary>
-    private void Begin()
-    {
-        if (_begun)
-        {
-            return;
-        }
-
-        _begun = true;
-
-        if (_kind == Kind.ScaleTo)
-        {
-            _from = transform.localScale;
-            _to = _value;
-        }
-        else
-        {
-            _from = transform.position;
-            _to = _kind == Kind.MoveBy ? _from + _value : _value;
-        }
     }
 
     private void Apply(Vector3 value)
