@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using BestHTTP.SocketIO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,25 +37,6 @@ namespace Tests
             game.Run("tap UIManager.OnMessageOkButtonTap");
         }
 
-        /// <summary>
-        /// Runs frames until a picture has loaded: file and HTTP reads end in real time, not in
-        /// frames, so the bound is in real seconds.
-        /// </summary>
-        private static void TickUntilLoaded(Game game, Func<bool> condition)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "picture not loaded; screen:\n" + game.Console.Screen());
-                EngineLoop.Tick(Game.Step);
-            }
-        }
-
-        private static void WaitForLogin(Game game)
-        {
-            game.TickUntil(() => game.UI.socketManager.State == SocketManager.States.Open && !game.UI.IsLoadingSomething);
-        }
-
         [Fact]
         public void DroppedConnectionShowsItsMessageAndOkOpensLogin()
         {
@@ -82,7 +61,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 const string R = "type RegistrationPanel.";
-                WaitForLogin(game);
+                game.WaitForConnection();
                 game.Run("offline", "type LoginPanel.inputFieldUsername demo_user", "type LoginPanel.inputFieldPassword 123456",
                     "tap LoginPanel.btnLogin", "wait 0.5");
                 Assert.Equal("Internet connection not available.", game.Message);
@@ -142,7 +121,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 LoginPanel login = game.UI.loginPanel;
-                WaitForLogin(game);
+                game.WaitForConnection();
                 Check(game, login.txtMessage, "Username is empty.", "tap LoginPanel.btnLogin");
                 Check(game, login.txtMessage, "Password is empty.", "type LoginPanel.inputFieldUsername demo_user", "tap LoginPanel.btnLogin");
                 Check(game, login.txtMessage, "Password must be at least 6 characters.", "type LoginPanel.inputFieldPassword 12345", "key Return");
@@ -187,7 +166,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 Text text = game.UI.forgotPasswordPanel.txtMessage;
-                WaitForLogin(game);
+                game.WaitForConnection();
                 game.Run("tap LoginPanel.btnForgotPassword");
                 Check(game, text, "Email is empty.", "tap ForgotPasswordPanel.btnSubmit");
                 Check(game, text, "Email is invalid.", "type ForgotPasswordPanel.inputFieldEmail demo@user", "key Return");
@@ -220,7 +199,7 @@ namespace Tests
                 Assert.False(game.UI.changePasswordPanel.gameObject.activeSelf);
 
                 game.Run("tap LobbyPanel.btnLogout", "tap UIManager.OnConfirmationYesButtonTap");
-                WaitForLogin(game);
+                game.WaitForConnection();
                 Reply(game, "Invalid username or password.", "type LoginPanel.inputFieldUsername demo_user2",
                     "type LoginPanel.inputFieldPassword 123456", "tap LoginPanel.btnLogin");
                 game.Login("demo_user2", "abcdef");
@@ -242,8 +221,9 @@ namespace Tests
                 Assert.Equal("Mobile: 9876543210", profile.profileMobileNumber.text);
                 Assert.Equal("Gender: Male", profile.profileGender.text);
 
-                game.Run("tap ProfilePanel.btnClose", "type LobbyPanel.inputFieldBuyin 200", "tap LobbyPanel.btnSubmit", "wait 1",
-                    "seat Bob 1000", "wait 0.5");
+                game.Run("tap ProfilePanel.btnClose");
+                game.SitAtCashTable(200);
+                game.Run("seat Bob 1000", "wait 0.5");
                 UnityEngine.Object[] seats = UnityEngine.Object.FindObjectsOfType(typeof(PokerPlayer));
                 int index = Array.FindIndex(seats, s => ((PokerPlayer)s).txtName.text == "Bob");
                 game.Run("tap PokerPlayer[" + index + "].btnProfile");
@@ -278,21 +258,21 @@ namespace Tests
                 // The phone: the gallery's picture through Kakera's picker, sent, then downloaded back.
                 game.Run(U + "inputFieldMobile 9123456789", "set UpdateProfilePanel.ddGender 2", "gallery " + png,
                     "tap UpdateProfilePanel.btnProfilePic");
-                TickUntilLoaded(game, () => update.imgPlayerProfile.sprite.texture.width == 7);
+                game.TickUntilLoaded(() => update.imgPlayerProfile.sprite.texture.width == 7);
                 Reply(game, "Profile updated successfully.", Update);
                 Assert.False(update.gameObject.activeSelf);
-                TickUntilLoaded(game, () => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.width == 7);
+                game.TickUntilLoaded(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.width == 7);
                 game.Run("tap LobbyPanel.btnProfile");
                 Assert.Equal("Sara Page", game.UI.profilePanel.profileName.text);
                 Assert.Equal("Gender: Other", game.UI.profilePanel.profileGender.text);
-                TickUntilLoaded(game, () => game.UI.profilePanel.profilePhoto.sprite.texture.height == 5);
+                game.TickUntilLoaded(() => game.UI.profilePanel.profilePhoto.sprite.texture.height == 5);
 
                 // The editor: the placeholder picture instead of the picker.
                 game.Run("tap ProfilePanel.btnClose", "platform WindowsEditor", "tap LobbyPanel.btnUpdateProfile",
                     "tap UpdateProfilePanel.btnProfilePic");
                 Assert.Same(game.UI.ttt, update.imgPlayerProfile.sprite.texture);
                 Reply(game, "Profile updated successfully.", Update);
-                TickUntilLoaded(game, () => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.width == game.UI.ttt.width);
+                game.TickUntilLoaded(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.width == game.UI.ttt.width);
             }
         }
 
@@ -307,7 +287,8 @@ namespace Tests
                 try
                 {
                     game.Login("demo_user2");
-                    game.Run("type LobbyPanel.inputFieldBuyin 500", "tap LobbyPanel.btnSubmit", "wait 1", "tap TexasGameManager.btnChips");
+                    game.SitAtCashTable(500);
+                    game.Run("tap TexasGameManager.btnChips");
                     Assert.Equal("1,000", game.UI.inAppPanel.txtChipsList[0].text);
                     Assert.Equal("100,000", game.UI.inAppPanel.txtChipsList[4].text);
 
@@ -350,7 +331,7 @@ namespace Tests
                 game.Run("tap ProfilePanel.btnClose", "key Escape");
                 Assert.True(game.UI.confirmationPanel.activeSelf);
                 game.Run("tap UIManager.OnConfirmationYesButtonTap");
-                WaitForLogin(game);
+                game.WaitForConnection();
                 Assert.True(game.UI.loginPanel.gameObject.activeSelf);
                 Assert.False(game.UI.lobbyPanel.gameObject.activeSelf);
                 Assert.False(DataManager.IsRememberMe);

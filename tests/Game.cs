@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -83,6 +84,20 @@ namespace Tests
             Assert.Fail("timed out waiting; screen:\n" + Console.Screen());
         }
 
+        /// <summary>
+        /// Runs frames until the condition holds; fails after 10 real seconds. HTTP and file reads end
+        /// in real time, not in frames.
+        /// </summary>
+        public void TickUntilLoaded(Func<bool> condition)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 10, "not loaded; screen:\n" + Console.Screen());
+                EngineLoop.Tick(Step);
+            }
+        }
+
         /// <summary>Runs console commands as the host takes them, one a line; wait runs frames.</summary>
         public void Run(params string[] lines)
         {
@@ -99,12 +114,57 @@ namespace Tests
             get { return UI.IsMessagePanelOpen ? UI.txtMessage.text : null; }
         }
 
+        /// <summary>Waits for the socket to open and the loader to close.</summary>
+        public void WaitForConnection()
+        {
+            TickUntil(() => UI.socketManager.State == SocketManager.States.Open && !UI.IsLoadingSomething);
+        }
+
         /// <summary>Logs in through the login panel and waits for the lobby with its stakes.</summary>
         public void Login(string username = "demo_user", string password = "123456")
         {
-            TickUntil(() => UI.socketManager.State == SocketManager.States.Open && !UI.IsLoadingSomething);
+            WaitForConnection();
             Run("type LoginPanel.inputFieldUsername " + username, "type LoginPanel.inputFieldPassword " + password,
                 "tap LoginPanel.OnLoginButtonTap");
+            TickUntil(() => UI.lobbyPanel.gameObject.activeInHierarchy && !UI.IsLoadingSomething);
+        }
+
+        /// <summary>
+        /// Logs in (unless logged in), runs the lobby commands, submits the cash game form with that
+        /// buy-in (0: the min buy-in) and waits for the own seat.
+        /// </summary>
+        public PokerPlayer SitAtCashTable(long buyin = 0, params string[] lobbyCommands)
+        {
+            if (Constants.Player.PlayerInfo == null)
+            {
+                Login();
+            }
+            Run(lobbyCommands);
+            Run(buyin > 0 ? "type LobbyPanel.inputFieldBuyin " + buyin : "set LobbyPanel.toggleMinBuyin on", "tap LobbyPanel.btnSubmit");
+            TickUntil(() => UI.texasGamePanel.GetOwnPlayer() != null);
+            return UI.texasGamePanel.GetOwnPlayer();
+        }
+
+        /// <summary>Seats bob (1,000 chips) beside the player, at seat 1, and waits for him.</summary>
+        public PokerPlayer SeatBob()
+        {
+            Run("seat bob 1000");
+            TexasGameManager table = UI.texasGamePanel;
+            PokerPlayer bob = (UI.lobbyPanel.gameType == GameType.Texas ? table.playersList : table.OMAPlayersList)[1];
+            TickUntil(() => bob.gameObject.activeSelf);
+            return bob;
+        }
+
+        /// <summary>The server sends the event to the player's table: the room id, then the payload (JSON values).</summary>
+        public void Emit(string eventName, string payload = null)
+        {
+            Run("emit " + eventName + " \"" + Constants.Poker.TableId + "\"" + (payload == null ? string.Empty : " " + payload));
+        }
+
+        /// <summary>Leaves the table (lobby, yes) and waits for the lobby.</summary>
+        public void LeaveTable()
+        {
+            Run("tap TexasGameManager.btnLobby", "tap UIManager.OnConfirmationYesButtonTap");
             TickUntil(() => UI.lobbyPanel.gameObject.activeInHierarchy && !UI.IsLoadingSomething);
         }
 

@@ -91,7 +91,7 @@ namespace Tests
                 game.TickUntil(() => !string.IsNullOrEmpty(Constants.Poker.TableId));
                 Assert.NotEqual("room3", Constants.Poker.TableId);
                 Assert.Contains("player1", RoomInfo(game, Constants.Poker.TableId).joinedPlayer);
-                Leave(game);
+                game.LeaveTable();
 
                 game.Run("tap TableRowObject.OnTableRowSelect");
                 game.Tick(0.5f);
@@ -115,7 +115,7 @@ namespace Tests
                 {
                     game.Server.SeatOpponent("o" + i, 1000);
                 }
-                Leave(game);
+                game.LeaveTable();
                 game.Run("tap LobbyPanel.OnCreateTableButtonTap", "type CreateTablePanel.inputFieldTableName Quick",
                     "tap CreateTablePanel.OnCreateButtonTap");
                 string full = "1001 Texas Regular 5/10 9/9 50", empty = "1006 Quick 5/10 0/9 50";
@@ -208,12 +208,6 @@ namespace Tests
         {
             game.Server.EmitToPlayerTable("UpdatePlayerChips", new Dictionary<string, object> { { "playerId", "player1" }, { "chips", chips } });
             game.TickUntil(() => Constants.Player.PlayerInfo.chips == chips);
-        }
-
-        private static void Leave(Game game)
-        {
-            game.Run("tap TexasGameManager.OnLobbyButtonTap", "tap UIManager.OnConfirmationYesButtonTap");
-            game.TickUntil(() => game.UI.lobbyPanel.gameObject.activeSelf && !game.UI.IsLoadingSomething);
         }
 
         private static string Payouts(SngTournamentPanel sng)

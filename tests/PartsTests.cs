@@ -15,12 +15,6 @@ namespace Tests
     /// </summary>
     public class PartsTests
     {
-        /// <summary>
-        /// HTTP runs in real time while frames run as fast as they can: room for the many frames that
-        /// pass before an answer comes.
-        /// </summary>
-        private const float HttpSeconds = 600f;
-
         [Fact]
         public void GoogleSigninHandsTheCanceledTaskToTheCallback()
         {
@@ -48,7 +42,7 @@ namespace Tests
             {
                 game.Login();
                 PokerAPIManager.Instance.UpdateProfileImage("Ann", "Lee", "ann@example.com", "demo_user", "9123456780", "Female", new Texture2D(3, 5));
-                game.TickUntil(() => game.Message != null, HttpSeconds);
+                game.TickUntilLoaded(() => game.Message != null);
                 Assert.Equal("Profile updated successfully.", game.Message);
                 PlayerLoginResponse player = Constants.Player.PlayerInfo;
                 Assert.Equal(new[] { "Ann", "Lee", "ann@example.com", "9123456780", "Female" },
@@ -59,10 +53,10 @@ namespace Tests
                 // form's picture then shows in the lobby.
                 game.UI.lobbyPanel.Close();
                 game.UI.lobbyPanel.Open();
-                game.TickUntil(() => !string.IsNullOrEmpty(Constants.Player.PlayerInfo.profilePic), HttpSeconds);
+                game.TickUntilLoaded(() => !string.IsNullOrEmpty(Constants.Player.PlayerInfo.profilePic));
                 Assert.Equal("Ann", Constants.Player.PlayerInfo.firstname);
                 PokerAPIManager.Instance.UpdateProfileImage("Ann", "Lee", "ann@example.com", "demo_user", "9123456780", "Female", new Texture2D(4, 7));
-                game.TickUntil(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.height == 7, HttpSeconds);
+                game.TickUntilLoaded(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.height == 7);
             }
         }
 
@@ -121,10 +115,8 @@ namespace Tests
 
                 // The table's floating message: a new blind level rises 50, grows to 1.25 and goes
                 // after 5.5 s.
-                game.Login();
-                game.Run("type LobbyPanel.inputFieldBuyin 100", "tap LobbyPanel.OnSubmitButtonTap");
-                game.TickUntil(() => game.UI.texasGamePanel.gameObject.activeInHierarchy && !game.UI.IsLoadingSomething);
-                game.Run("emit BlindLevelUpdated \"room\" \"Blinds are now 10/20\"");
+                game.SitAtCashTable(100);
+                game.Emit("BlindLevelUpdated", "\"Blinds are now 10/20\"");
                 TableMessageTextObject floating = UnityEngine.Object.FindObjectOfType<TableMessageTextObject>();
                 Assert.Equal("Blinds are now 10/20", floating.txtMessage.text);
                 Vector3 start = floating.transform.localPosition;

@@ -18,7 +18,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game);
+                game.SitAtCashTable();
+                TexasGameManager table = game.UI.texasGamePanel;
                 Assert.Equal(99950, Constants.Player.PlayerInfo.chips);
 
                 game.Run("tap TexasGameManager.btnLobby");
@@ -42,7 +43,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game);
+                game.SitAtCashTable();
+                TexasGameManager table = game.UI.texasGamePanel;
                 foreach (string button in new[] { "btnLog", "btnMessage", "btnMessage2" })
                 {
                     GameObject panel = button == "btnLog" ? table.historyPanel.gameObject : table.chatPanel.gameObject;
@@ -125,8 +127,10 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game, 500);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table);
+                game.SitAtCashTable(500);
+                TexasGameManager table = game.UI.texasGamePanel;
+                PokerPlayer bob = game.SeatBob();
+                game.TickUntil(() => table.betPanel.gameObject.activeSelf);
                 PokerPlayer own = table.GetOwnPlayer();
                 string before = Bets(own, bob);
 
@@ -164,32 +168,34 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game);
-                PokerPlayer bob = SeatBobAndWaitForTurn(game, table);
+                game.SitAtCashTable();
+                TexasGameManager table = game.UI.texasGamePanel;
+                PokerPlayer bob = game.SeatBob();
+                game.TickUntil(() => table.betPanel.gameObject.activeSelf);
                 PokerPlayer own = table.GetOwnPlayer();
                 int ownSeat = Seat(table, own), bobSeat = Seat(table, bob);
 
-                Emit(game, "RoomToCloseOneHour");
+                game.Emit("RoomToCloseOneHour");
                 Assert.Equal("Room will be close in next one hour.", game.Message);
                 game.Run("tap UIManager.OnMessageOkButtonTap");
-                Emit(game, "RoomToCloseHalfHour");
+                game.Emit("RoomToCloseHalfHour");
                 Assert.Equal("Room will be close in next half hour", game.Message);
                 game.Run("tap UIManager.OnMessageOkButtonTap");
 
                 long stack = bob.BuyInAmount;
-                Emit(game, "RevertPoint", "{\"amount\":30,\"winnerSeatIndex\":" + bobSeat + "}");
+                game.Emit("RevertPoint", "{\"amount\":30,\"winnerSeatIndex\":" + bobSeat + "}");
                 game.TickUntil(() => bob.BuyInAmount == stack + 30);
                 Assert.Equal((stack + 30).ToString("N0"), bob.txtOtherPlayerBuyinAmount.text);
 
                 long ownStack = own.BuyInAmount, bobStack = bob.BuyInAmount;
 
-                Emit(game, "RoundComplete", "{\"roundStarted\":\"Flop\",\"cards\":[\"2S\",\"3S\",\"4S\"],\"potAmount\":1000,\"mainPot\":300," +
+                game.Emit("RoundComplete", "{\"roundStarted\":\"Flop\",\"cards\":[\"2S\",\"3S\",\"4S\"],\"potAmount\":1000,\"mainPot\":300," +
                     "\"sidePot\":[{\"sidePotPlayerSeatIndex\":" + ownSeat + ",\"sidePotAmount\":400}," +
                     "{\"sidePotPlayerSeatIndex\":" + bobSeat + ",\"sidePotAmount\":1300}]}");
                 game.Tick(1f);
                 Assert.Equal("400|1,300|300", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat) + "|" + table.txtPotAmount.text);
 
-                Emit(game, "GameFinished", "{\"winners\":[" +
+                game.Emit("GameFinished", "{\"winners\":[" +
                     Winner("player1", "demo_user", 300, ownSeat, -1, 0) + "," +
                     Winner(bob.playerId, "bob", 1300, bobSeat, bobSeat, 0) + "," +
                     Winner("player1", "demo_user", 250, ownSeat, ownSeat, 50) + "]}");
@@ -199,7 +205,7 @@ namespace Tests
                 Assert.Equal("100|", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat));
                 Assert.False(table.txtPotAmount.transform.parent.gameObject.activeSelf);
 
-                Emit(game, "ResetGame");
+                game.Emit("ResetGame");
                 Assert.DoesNotContain(table.sidePotImageList, badge => badge.gameObject.activeSelf);
             }
         }
@@ -213,7 +219,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                TexasGameManager table = SitAtCashTable(game);
+                game.SitAtCashTable();
+                TexasGameManager table = game.UI.texasGamePanel;
                 SocketManager other = OtherPlayerSitsAt(game, Constants.Poker.TableId);
                 game.TickUntil(() => table.playersList.Any(p => p.gameObject.activeSelf && p.txtName.text == "demo_user2"));
                 int seat = table.GetPlayerIndexByPlayerId(table.playersList.First(p => p.txtName.text == "demo_user2").playerId);
@@ -224,8 +231,7 @@ namespace Tests
                 Assert.False(table.seatButtonsList[seat].gameObject.activeSelf);
 
                 // A watcher of a listed room.
-                game.Run("tap TexasGameManager.btnLobby", "tap UIManager.OnConfirmationYesButtonTap");
-                game.TickUntil(() => game.UI.lobbyPanel.gameObject.activeSelf && !game.UI.IsLoadingSomething);
+                game.LeaveTable();
                 game.Run("tap LobbyPanel.btnRegularTable");
                 game.TickUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(TableRowObject)).Cast<TableRowObject>()
                     .Any(row => row.tableProperties != null && row.tableProperties.name == "Texas Regular"));
@@ -246,25 +252,6 @@ namespace Tests
 
         #region Helpers
 
-        /// <summary>Logs in and takes a cash seat through the lobby's Submit (5/10, the min buy-in or that amount).</summary>
-        private static TexasGameManager SitAtCashTable(Game game, long buyin = 0)
-        {
-            game.Login();
-            game.Run(buyin > 0 ? "type LobbyPanel.inputFieldBuyin " + buyin : "set LobbyPanel.toggleMinBuyin on",
-                "tap LobbyPanel.OnSubmitButtonTap");
-            TexasGameManager table = game.UI.texasGamePanel;
-            game.TickUntil(() => table.GetOwnPlayer() != null);
-            return table;
-        }
-
-        /// <summary>Seats bob (1,000 chips) and runs the first hand up to the player's turn.</summary>
-        private static PokerPlayer SeatBobAndWaitForTurn(Game game, TexasGameManager table)
-        {
-            game.Run("seat bob 1000");
-            game.TickUntil(() => table.betPanel.gameObject.activeSelf);
-            return table.playersList.First(p => p.gameObject.activeSelf && p.txtName.text == "bob");
-        }
-
         /// <summary>demo_user2 on a connection of its own, seated at that room with 100 chips.</summary>
         private static SocketManager OtherPlayerSitsAt(Game game, string roomId)
         {
@@ -272,11 +259,6 @@ namespace Tests
             other.Socket.Emit("LoginPlayer", new Dictionary<string, object> { { "AppId", "" }, { "username", "demo_user2" }, { "password", "123456" } });
             other.Socket.Emit("SubscribeRoom", new Dictionary<string, object> { { "roomId", roomId }, { "chips", 100 } });
             return other;
-        }
-
-        private static void Emit(Game game, string eventName, string payload = null)
-        {
-            game.Run("emit " + eventName + " \"" + Constants.Poker.TableId + "\"" + (payload == null ? string.Empty : " " + payload));
         }
 
         private static string Winner(string id, string name, long amount, int seat, int sidePot, long rack)

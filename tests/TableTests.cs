@@ -41,7 +41,8 @@ namespace Tests
                 PokerPlayer bob = Table.OMAPlayersList[0], carol = Table.OMAPlayersList[1];
 
                 // Back in after the blinds: the bets and the turn come from the server's history.
-                Reenter(game, "OnOmahaGameButtonTap");
+                game.LeaveTable();
+                EnterListedRoom(game, "OnOmahaGameButtonTap");
                 Assert.Equal(new long[] { 10, 5 }, new[] { bob.BetAmount, carol.BetAmount });
                 Assert.Equal(new long[] { 990, 995 }, new[] { bob.BuyInAmount, carol.BuyInAmount });
                 Assert.True(carol.imgTurnAnimation.transform.parent.gameObject.activeSelf);
@@ -49,7 +50,8 @@ namespace Tests
 
                 // Back in on the flop: the board and the pot.
                 game.TickUntil(() => Table.tableCardsList[2].gameObject.activeSelf);
-                Reenter(game, "OnOmahaGameButtonTap");
+                game.LeaveTable();
+                EnterListedRoom(game, "OnOmahaGameButtonTap");
                 Assert.All(Table.tableCardsList.Take(3), c => Assert.False(string.IsNullOrEmpty(c.currentCard)));
                 Assert.Equal("20", Table.txtPotAmount.text);
 
@@ -81,8 +83,8 @@ namespace Tests
                 using (Game game = new Game())
                 {
                     // Texas is submitted after a look at the Omaha room list.
-                    PokerPlayer own = OpenTable(game, "1000", omaha ? "tap LobbyPanel.btnOmahaGameType" : "tap LobbyPanel.OnOmahaGameButtonTap");
-                    PokerPlayer bob = SeatBob(game);
+                    PokerPlayer own = game.SitAtCashTable(1000, omaha ? "tap LobbyPanel.btnOmahaGameType" : "tap LobbyPanel.OnOmahaGameButtonTap");
+                    PokerPlayer bob = game.SeatBob();
                     PokerCard[] ownCards = { own.ownPlayerCard1, own.ownPlayerCard2, own.ownPlayerCard3, own.ownPlayerCard4 };
                     int dealt = omaha ? 4 : 2;
 
@@ -128,8 +130,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                PokerPlayer own = OpenTable(game, "1000");
-                SeatBob(game);
+                PokerPlayer own = game.SitAtCashTable(1000);
+                game.SeatBob();
 
                 game.TickUntil(() => Table.preBetButtonsPanel.gameObject.activeSelf);
                 game.Run("set PreBetButtonsPanel.toggleCheck on");
@@ -146,7 +148,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                PokerPlayer own = OpenTable(game, "1000");
+                PokerPlayer own = game.SitAtCashTable(1000);
                 game.Run("tap TexasGameManager.btnMessage", "type ChatPanel.inputFieldChat", "wait 0.3");
                 Assert.Equal(string.Empty, Table.chatPanel.txtChatHistory.text);
 
@@ -163,7 +165,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                OpenTable(game, "99995");
+                game.SitAtCashTable(99995);
                 Assert.Equal("Total Chips\n5", Table.txtTotalChips.text);
 
                 game.Run("tap TexasGameManager.btnTip");
@@ -203,14 +205,13 @@ namespace Tests
             using (Game game = new Game())
             {
                 // Bets of a hand left at another table count nowhere else.
-                OpenTable(game, "1000", "set LobbyPanel.dropdownStake 1");
-                SeatBob(game);
+                game.SitAtCashTable(1000, "set LobbyPanel.dropdownStake 1");
+                game.SeatBob();
                 game.TickUntil(() => Table.txtGameId.text == "Game ID : 1");
-                game.Run("tap TexasGameManager.btnLobby", "tap UIManager.OnConfirmationYesButtonTap");
-                game.TickUntil(() => UIManager.Instance.lobbyPanel.gameObject.activeInHierarchy);
+                game.LeaveTable();
 
-                PokerPlayer own = OpenTable(game, "1000", "set LobbyPanel.dropdownStake 0");
-                SeatBob(game);
+                PokerPlayer own = game.SitAtCashTable(1000, "set LobbyPanel.dropdownStake 0");
+                game.SeatBob();
                 game.TickUntil(() => Table.preBetButtonsPanel.gameObject.activeSelf);
                 game.Run("set PreBetButtonsPanel.toggleCheck on");
 
@@ -235,8 +236,8 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                OpenTable(game, "200", "set LobbyPanel.toggleLimit on", "set LobbyPanel.dropdownStake 1");
-                SeatBob(game);
+                game.SitAtCashTable(200, "set LobbyPanel.toggleLimit on", "set LobbyPanel.dropdownStake 1");
+                game.SeatBob();
                 game.TickUntil(() => Bet.gameObject.activeSelf);
                 Assert.Equal(new[] { "40", "10" }, new[] { Bet.txtSlider5.text, Bet.txtRaiseSlider.text });
                 game.Run("set BetPanel.sliderRaise 500");
@@ -272,8 +273,7 @@ namespace Tests
                         Assert.Equal(slots[seatSlot[1]].position, buttons[seatSlot[0]].transform.position);
                     }
 
-                    game.Run("tap TexasGameManager.btnLobby", "tap UIManager.OnConfirmationYesButtonTap");
-                    game.TickUntil(() => UIManager.Instance.lobbyPanel.gameObject.activeInHierarchy);
+                    game.LeaveTable();
                     Assert.Equal(slots[3].position, seats[3].transform.position);
                 }
             }
@@ -282,29 +282,6 @@ namespace Tests
         #endregion
 
         #region Helpers
-
-        /// <summary>Logs in (once), runs the lobby commands, submits the buy-in and waits for the own seat.</summary>
-        private static PokerPlayer OpenTable(Game game, string buyin, params string[] lobbyCommands)
-        {
-            if (Constants.Player.PlayerInfo == null)
-            {
-                game.Login();
-            }
-
-            game.Run(lobbyCommands);
-            game.Run("type LobbyPanel.inputFieldBuyin " + buyin, "tap LobbyPanel.OnSubmitButtonTap");
-            game.TickUntil(() => Table.GetOwnPlayer() != null);
-            return Table.GetOwnPlayer();
-        }
-
-        /// <summary>Seats bob (1,000 chips) beside the player, at seat 1.</summary>
-        private static PokerPlayer SeatBob(Game game)
-        {
-            game.Run("seat bob 1000");
-            PokerPlayer bob = (UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? Table.playersList : Table.OMAPlayersList)[1];
-            game.TickUntil(() => bob.gameObject.activeSelf);
-            return bob;
-        }
 
         /// <summary>Lists the rooms with the lobby's tab and enters the first, watching.</summary>
         private static void EnterListedRoom(Game game, string tab)
@@ -316,21 +293,13 @@ namespace Tests
             game.TickUntil(() => Table.seatButtonsList.Concat(Table.OMASeatButtonsList).Any(b => b.gameObject.activeInHierarchy));
         }
 
-        /// <summary>Back to the lobby and into the same room again.</summary>
-        private static void Reenter(Game game, string tab)
-        {
-            game.Run("tap TexasGameManager.btnLobby", "tap UIManager.OnConfirmationYesButtonTap");
-            game.TickUntil(() => UIManager.Instance.lobbyPanel.gameObject.activeInHierarchy);
-            EnterListedRoom(game, tab);
-        }
-
         /// <summary>The server tells the table that bob put chips in, then that the turn is the player's.</summary>
         private static void Raise(Game game, long chips, long stack)
         {
             string bob = Table.playersList[1].playerId;
-            game.Run("emit PlayerAction \"" + Constants.Poker.TableId + "\" {\"action\":{\"playerId\":\"" + bob + "\",\"betAmount\":" + chips +
-                     ",\"action\":3,\"hasRaised\":true,\"gameRound\":\"Preflop\"},\"playerBuyIn\":" + stack + "}",
-                "emit NextTurnPlayer \"" + Constants.Poker.TableId + "\" {\"nextTurnPlayerId\":\"" + Constants.Player.PlayerInfo.id + "\"}");
+            game.Emit("PlayerAction", "{\"action\":{\"playerId\":\"" + bob + "\",\"betAmount\":" + chips +
+                ",\"action\":3,\"hasRaised\":true,\"gameRound\":\"Preflop\"},\"playerBuyIn\":" + stack + "}");
+            game.Emit("NextTurnPlayer", "{\"nextTurnPlayerId\":\"" + Constants.Player.PlayerInfo.id + "\"}");
         }
 
         /// <summary>What the game logs (Debug, on stderr) while the action runs.</summary>
