@@ -428,6 +428,8 @@ namespace Host
             ui.canPreviewUI = true;
             ui.ttt = new Texture2D(2, 2);
             ui.ttt.LoadImage(File.ReadAllBytes(Scenes.PlaceholderPngPath));
+            // A Toggle made in the editor starts on; LoginPanel never sets remember-me from PlayerPrefs.
+            ui.loginPanel.toggleRememberMe.isOn = true;
 
             // Faces a suit at a time, 2 up to the ace, as PokerCard reads them.
             List<Sprite>[] suits = { api.spadesCardsList, api.diamondsCardsList, api.clubsCardsList, api.heartsCardsList };

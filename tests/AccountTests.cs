@@ -37,11 +37,22 @@ namespace Tests
             game.Run("tap UIManager.OnMessageOkButtonTap");
         }
 
+        /// <summary>A start with remember-me saved: the fields are filled and the lobby opens on connect.</summary>
+        private static void AssertLoggedInOnConnect(Game game)
+        {
+            game.TickUntil(() => game.UI.lobbyPanel.gameObject.activeSelf && !game.UI.IsLoadingSomething);
+            Assert.Equal("demo_user2", game.UI.loginPanel.inputFieldUsername.text);
+            Assert.Equal("123456", game.UI.loginPanel.inputFieldPassword.text);
+            Assert.Equal("demo_user2", game.UI.lobbyPanel.txtPlayerName.text);
+        }
+
         [Fact]
         public void DroppedConnectionShowsItsMessageAndOkOpensLogin()
         {
             using (Game game = new Game())
             {
+                // Remember-me off: on, the reconnect logs in again on its own.
+                game.Run("set LoginPanel.toggleRememberMe off");
                 game.Login();
                 game.Run("drop");
                 game.TickUntil(() => game.Message != null);
@@ -143,19 +154,31 @@ namespace Tests
         }
 
         [Fact]
-        public void RememberMeFillsTheFieldsAndLogsInAfterARestart()
+        public void RememberMeLogsInOnEveryRestartUntilLogout()
         {
             using (Game first = new Game())
             {
-                first.Run("set LoginPanel.toggleRememberMe on");
+                // The scene's toggle starts on.
                 first.Login("demo_user2");
 
                 using (Game second = new Game(prefsPath: first.PrefsPath))
                 {
-                    second.TickUntil(() => second.UI.lobbyPanel.gameObject.activeSelf && !second.UI.IsLoadingSomething);
-                    Assert.Equal("demo_user2", second.UI.loginPanel.inputFieldUsername.text);
-                    Assert.Equal("123456", second.UI.loginPanel.inputFieldPassword.text);
-                    Assert.Equal("demo_user2", second.UI.lobbyPanel.txtPlayerName.text);
+                    AssertLoggedInOnConnect(second);
+                    using (Game third = new Game(prefsPath: first.PrefsPath))
+                    {
+                        AssertLoggedInOnConnect(third);
+                        third.Run("tap LobbyPanel.btnLogout", "tap UIManager.OnConfirmationYesButtonTap");
+                        third.WaitForConnection();
+
+                        using (Game fourth = new Game(prefsPath: first.PrefsPath))
+                        {
+                            fourth.WaitForConnection();
+                            fourth.Tick(1f);
+                            Assert.True(fourth.UI.loginPanel.gameObject.activeSelf);
+                            Assert.False(fourth.UI.lobbyPanel.gameObject.activeSelf);
+                            Assert.Equal(string.Empty, fourth.UI.loginPanel.inputFieldUsername.text);
+                        }
+                    }
                 }
             }
         }
@@ -316,7 +339,6 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.Run("set LoginPanel.toggleRememberMe on");
                 game.Login();
                 Assert.True(DataManager.IsRememberMe);
 
