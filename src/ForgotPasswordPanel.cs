@@ -25,8 +25,9 @@ public class ForgotPasswordPanel : MonoBehaviour
     void Update()
     {
 
-        // Enter submits the form from the keyboard on every frame the panel is active.
-        if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
+        // Enter submits the form from the keyboard while no request or message is open.
+        if ((Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
+            && !UIManager.Instance.IsLoadingSomething && !UIManager.Instance.IsMessagePanelOpen)
         {
             OnSubmitButtonTap();
         }
@@ -49,7 +50,7 @@ public class ForgotPasswordPanel : MonoBehaviour
 
         txtMessage.text = string.Empty;
 
-        // The trimmed email is sent, but IsEmailValid checks the untrimmed field text.
+        // The trimmed email is sent, and IsEmailValid checks it trimmed too.
         string email = inputFieldEmail.text.Trim();
 
         if (string.IsNullOrEmpty(email))
@@ -95,7 +96,7 @@ public class ForgotPasswordPanel : MonoBehaviour
 
     private bool IsEmailValid()
     {
-        string _emailAddress = inputFieldEmail.text;
+        string _emailAddress = inputFieldEmail.text.Trim();
 
         if (_emailAddress.Contains("@") && _emailAddress.Contains("."))
         {
@@ -111,7 +112,7 @@ public class ForgotPasswordPanel : MonoBehaviour
             return false;
         }
 
-        System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         System.Text.RegularExpressions.Match match = regex.Match(_emailAddress);
         if (!match.Success)
         {

@@ -45,6 +45,11 @@ public class ImagePickerManager : MonoBehaviour
 
     private void Setup()
     {
+        // An instance made by GetInstance has no picker yet; the phone answers the one named "Unimgpicker".
+        if (imagePicker == null)
+        {
+            imagePicker = new GameObject("Unimgpicker").AddComponent<Unimgpicker>();
+        }
         // Each picked path starts its own load coroutine.
         imagePicker.Completed += (path) =>
         {
@@ -65,6 +70,7 @@ public class ImagePickerManager : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         Texture2D texture = www.texture;
+        www.Dispose();
         if (texture == null)
         {
             Debug.LogError("Failed to load texture url:" + url);

@@ -192,6 +192,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         {
             GetProfileImageResponseReceived(www);
         }
+        www.Dispose();
     }
 
     /// <summary>
@@ -242,7 +243,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
     IEnumerator UpdateProfileImageRequest(string firstName, string lastName, string email, string username, string mobile, string gender, Texture2D texture = null)
     {
         Dictionary<string, string> headers = new Dictionary<string, string>();
-        headers.Add("Authorization", "Bearer ");
+        headers.Add("Authorization", "Bearer " + Constants.Player.PlayerInfo.token);
         // The request is sent as a POST and this header asks the server to treat it as a PUT. Form
         // posts cannot carry a PUT method.
         headers.Add("X-HTTP-Method-Override", "PUT");
@@ -266,6 +267,10 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
 
         using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
+            foreach (KeyValuePair<string, string> header in headers)
+            {
+                request.SetRequestHeader(header.Key, header.Value);
+            }
             yield return request.Send();
 
             // The loader is hidden as soon as the request finishes, whether it succeeded or
@@ -321,9 +326,8 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         Debug.Log("UpdateProfileImageResponseReceived " + request.downloadHandler.text);
         Debug.Log("UpdateProfileImageResponseReceived " + request.downloadHandler.data);
 
-        // Only a network error counts as failure here. An HTTP error status falls through to the
-        // success branch and is parsed as JSON.
-        if (request.isNetworkError)
+        // A network error or an HTTP error status counts as failure here.
+        if (request.isNetworkError || request.isHttpError)
         {
             Debug.LogError(request.error);
             UIManager.Instance.DisplayMessagePanel("Profile not updated. Please try again.", null);
@@ -841,10 +845,10 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         json.put("lastname", lastName);
         json.put("mobile", mobile);
         json.put("gender", gender);
-        json.put("profilePic", texture.EncodeToPNG());
+        json.put("profilePic", texture != null ? Convert.ToBase64String(texture.EncodeToPNG()) : string.Empty);
 
         Log("UpdateProfile  : " + json.toString());
-        UIManager.Instance.socketManager.Socket.Emit("UpdateProfile");
+        UIManager.Instance.socketManager.Socket.Emit("UpdateProfile", Json.Decode(json.toString()));
     }
 
     /// <summary>
@@ -858,12 +862,12 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         json.put("profilePic", profilePic);
         if (gameType == GameType.Texas)
         {
-            UIManager.Instance.socketManager.Socket.Emit("LogOutPlayer", action, Json.Decode(json.toString()));
+            UIManager.Instance.socketManager.Socket.Emit("UpdateProfile", action, Json.Decode(json.toString()));
 
         }
         else
         {
-            UIManager.Instance.omahaSocket.Emit("LogOutPlayer", action, Json.Decode(json.toString()));
+            UIManager.Instance.omahaSocket.Emit("UpdateProfile", action, Json.Decode(json.toString()));
         }
     }
 
@@ -880,7 +884,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
     public void UpdateProfileImage(string firstName, string lastName, string email, string username, string mobile, string gender, Texture2D texture = null)
     {
         JSON_Object json = new JSON_Object();
-        json.put("profilePic", texture.EncodeToPNG());
+        json.put("profilePic", texture != null ? Convert.ToBase64String(texture.EncodeToPNG()) : string.Empty);
 
         if (HasInternetConnection())
         {

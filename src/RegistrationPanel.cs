@@ -93,6 +93,8 @@ public class RegistrationPanel : Singleton<RegistrationPanel>
         int genderIndex = ddGender.value;
 
         SoundManager.Instance.PlayButtonSound();
+        // A message of an earlier tap is not cleared early by its RemoveMessage.
+        StopAllCoroutines();
 
         if (string.IsNullOrEmpty(firstName))
         {
@@ -228,7 +230,7 @@ public class RegistrationPanel : Singleton<RegistrationPanel>
 
     private bool IsEmailValid()
     {
-        string email = inputFieldEmail.text;
+        string email = inputFieldEmail.text.Trim();
         if (email.Contains("@") && email.Contains("."))
         {
             if (Mathf.Abs(email.IndexOf("@") - email.IndexOf(".")) == 1)
@@ -241,7 +243,7 @@ public class RegistrationPanel : Singleton<RegistrationPanel>
             return false;
         }
 
-        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         Match match = regex.Match(email);
         if (!match.Success)
         {

@@ -265,7 +265,7 @@ public class UpdateProfilePanel : Singleton<UpdateProfilePanel>
             return false;
         }
 
-        System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+        System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
         System.Text.RegularExpressions.Match match = regex.Match(email);
         if (!match.Success)
         {

@@ -104,6 +104,7 @@ namespace Tests
                 Check(game, text, "Last name is empty.", R + "inputFieldFirstName Ann", Register);
                 Check(game, text, "Email is empty.", R + "inputFieldLastName Lee", Register);
                 Check(game, text, "Email is invalid.", R + "inputFieldEmail ann@x", Register);
+                Check(game, text, "Username is empty.", R + "inputFieldEmail ann@example.info", Register);
                 Check(game, text, "Username is empty.", R + "inputFieldEmail ann@example.com", Register);
                 Check(game, text, "Password is empty.", R + "inputFieldUsername demo_user", Register);
                 Check(game, text, "Password must be at least 6 characters.", R + "inputFieldPassword 12345", Register);
@@ -193,7 +194,7 @@ namespace Tests
                 game.Run("tap LoginPanel.btnForgotPassword");
                 Check(game, text, "Email is empty.", "tap ForgotPasswordPanel.btnSubmit");
                 Check(game, text, "Email is invalid.", "type ForgotPasswordPanel.inputFieldEmail demo@user", "key Return");
-                Reply(game, "No account found with this email.", "type ForgotPasswordPanel.inputFieldEmail nobody@example.com", "key Return");
+                Reply(game, "No account found with this email.", "type ForgotPasswordPanel.inputFieldEmail nobody@example.info", "key Return");
                 Assert.True(game.UI.forgotPasswordPanel.gameObject.activeSelf);
                 Reply(game, "Password reset instructions have been sent to your email.",
                     "type ForgotPasswordPanel.inputFieldEmail demo_user2@example.com", "key Return");
@@ -296,6 +297,14 @@ namespace Tests
                 Assert.Same(game.UI.ttt, update.imgPlayerProfile.sprite.texture);
                 Reply(game, "Profile updated successfully.", Update);
                 game.TickUntilLoaded(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.width == game.UI.ttt.width);
+
+                // A scene with no ImagePickerManager: the picture button makes one with its picker. A stored
+                // email whose ending has four letters passes the locked field's check.
+                UnityEngine.Object.Destroy(GameObject.Find("ImagePickerManager"));
+                Constants.Player.PlayerInfo.email = "demo_user2@example.info";
+                game.Run("platform Android", "tap LobbyPanel.btnUpdateProfile", "tap UpdateProfilePanel.btnProfilePic");
+                game.TickUntilLoaded(() => update.imgPlayerProfile.sprite.texture.width == 7);
+                Reply(game, "Profile updated successfully.", Update);
             }
         }
 

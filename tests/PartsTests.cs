@@ -57,6 +57,35 @@ namespace Tests
                 Assert.Equal("Ann", Constants.Player.PlayerInfo.firstname);
                 PokerAPIManager.Instance.UpdateProfileImage("Ann", "Lee", "ann@example.com", "demo_user", "9123456780", "Female", new Texture2D(4, 7));
                 game.TickUntilLoaded(() => game.UI.lobbyPanel.imgPlayerProfile.sprite.texture.height == 7);
+
+                // An HTTP error status (a token the server no longer knows) fails and keeps the player.
+                game.Run("tap UIManager.OnMessageOkButtonTap");
+                Constants.Player.PlayerInfo.token = "expired";
+                PokerAPIManager.Instance.UpdateProfileImage("Bo", "Lee", "ann@example.com", "demo_user", "9123456780", "Female");
+                game.TickUntilLoaded(() => game.Message != null);
+                Assert.Equal("Profile not updated. Please try again.", game.Message);
+                Assert.Equal("Ann", Constants.Player.PlayerInfo.firstname);
+            }
+        }
+
+        [Fact]
+        public void ProfileEventAndImageSentReachTheServerOverTheSocket()
+        {
+            using (Game game = new Game())
+            {
+                game.Login();
+                string acked = null;
+                PokerAPIManager.Instance.UpdateProfileEvent("Ann", "Lee", "ann@example.com", "demo_user", "9123456780", "Female");
+                PokerAPIManager.Instance.ImageSent(Convert.ToBase64String(new Texture2D(2, 9).EncodeToPNG()), GameType.Texas,
+                    (socket, packet, args) => acked = packet.ToString());
+                game.TickUntil(() => acked != null);
+                Assert.Contains("Profile updated successfully.", acked);
+
+                // The lobby shown again reads the server's copy, with the picture's path.
+                game.UI.lobbyPanel.Close();
+                game.UI.lobbyPanel.Open();
+                game.TickUntil(() => !string.IsNullOrEmpty(Constants.Player.PlayerInfo.profilePic));
+                Assert.Equal("Ann Lee", Constants.Player.PlayerInfo.firstname + " " + Constants.Player.PlayerInfo.lastname);
             }
         }
 

@@ -90,6 +90,12 @@ namespace PokerServer
                 : accounts.Find(a => string.Equals(a.Email, email.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The account whose login token the header value "Bearer &lt;token&gt;" carries, or null.</summary>
+        public Account FindByAuthorization(string authorization)
+        {
+            return accounts.Find(a => a.Token.Length > 0 && "Bearer " + a.Token == authorization);
+        }
+
         /// <summary>Keeps a PNG for the account and gives its path under the base URL.</summary>
         public string SavePicture(Account account, byte[] png)
         {

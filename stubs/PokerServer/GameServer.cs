@@ -295,19 +295,18 @@ namespace PokerServer
             }
         }
 
-        /// <summary>The profile form posted over HTTP: the response object.</summary>
-        internal Dictionary<string, object> UpdateProfileFromForm(Dictionary<string, string> fields, byte[] picture)
+        /// <summary>
+        /// The profile form posted over HTTP with the Authorization header "Bearer &lt;token of a login&gt;": the
+        /// response object, or null when no login has that token.
+        /// </summary>
+        internal Dictionary<string, object> UpdateProfileFromForm(string authorization, Dictionary<string, string> fields, byte[] picture)
         {
             lock (sync)
             {
-                string username;
-                string email;
-                fields.TryGetValue("username", out username);
-                fields.TryGetValue("email", out email);
-                Account account = accounts.FindByUsername(username) ?? accounts.FindByEmail(email);
+                Account account = accounts.FindByAuthorization(authorization);
                 if (account == null)
                 {
-                    return Fail("Player not found.");
+                    return null;
                 }
 
                 return ApplyProfile(account, key =>

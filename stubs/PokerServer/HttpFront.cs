@@ -1,6 +1,7 @@
 // Stands in for the game's server's HTTP side, on loopback at the socket's port: GET uploads/<file>
 // gives a saved profile picture, POST player/updateProfile takes the profile form (multipart, with
-// its picture) and answers {status, message, result: player}.
+// its picture) of the player whose login token its Authorization header carries and answers
+// {status, message, result: player}, or 401 without such a token.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -105,7 +106,12 @@ namespace PokerServer
 
                 byte[] picture;
                 files.TryGetValue("profilePic", out picture);
-                Dictionary<string, object> response = server.UpdateProfileFromForm(fields, picture);
+                Dictionary<string, object> response = server.UpdateProfileFromForm(request.Headers["Authorization"], fields, picture);
+                if (response == null)
+                {
+                    Send(context, 401, "text/plain", Encoding.UTF8.GetBytes("Unauthorized"));
+                    return;
+                }
                 Send(context, 200, "application/json", Encoding.UTF8.GetBytes(Json.Encode(response)));
                 return;
             }

@@ -127,6 +127,20 @@ namespace UnityEngine
                 }
             }
         }
+
+        /// <summary>
+        /// Stops every coroutine of this behaviour.
+        /// </summary>
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine coroutine in EngineLoop.Coroutines)
+            {
+                if (ReferenceEquals(coroutine.owner, this))
+                {
+                    coroutine.done = true;
+                }
+            }
+        }
         #endregion
     }
     #endregion

@@ -184,7 +184,7 @@ namespace UnityEngine
     /// <summary>
     /// Downloads a URL (http, https or file://) when made; a coroutine may yield it until it is done.
     /// </summary>
-    public class WWW : IAsyncWait
+    public class WWW : IAsyncWait, IDisposable
     {
         private readonly string _url;
         private readonly WebTransfer transfer = new WebTransfer();
@@ -237,6 +237,13 @@ namespace UnityEngine
         bool IAsyncWait.Finished
         {
             get { return transfer.done; }
+        }
+
+        /// <summary>
+        /// Nothing native is held here: the download ends on its own.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
     #endregion
@@ -325,6 +332,19 @@ namespace UnityEngine.Networking
         public bool isNetworkError
         {
             get { return isDone && transfer.networkError; }
+        }
+
+        public bool isHttpError
+        {
+            get { return isDone && !transfer.networkError && transfer.responseCode >= 400; }
+        }
+
+        /// <summary>
+        /// A header sent with the request; Send has not started it yet.
+        /// </summary>
+        public void SetRequestHeader(string name, string value)
+        {
+            headers[name] = value;
         }
 
         public string error
