@@ -846,9 +846,8 @@ public class LobbyPanel : Singleton<LobbyPanel>
     }
 
     /// <summary>
-    /// Min and max toggles take precedence over typed text. An empty field returns 0, which
-    /// OnSubmitButtonTap treats as "no amount entered". double.Parse throws on text that is not a
-    /// number.
+    /// Min and max toggles take precedence over typed text. An empty field, or text that is not a
+    /// number, returns 0, which OnSubmitButtonTap treats as "no amount entered".
     /// </summary>
     double GetSelectedBuyin()
     {
@@ -868,7 +867,9 @@ public class LobbyPanel : Singleton<LobbyPanel>
         }
         else
         {
-            return double.Parse(inputFieldBuyin.text);
+            double amount;
+            double.TryParse(inputFieldBuyin.text, out amount);
+            return amount;
         }
 
     }

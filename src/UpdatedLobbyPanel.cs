@@ -126,6 +126,12 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
         minBuyinAmount = stakes.statcks[dropdownStake.value].minStack * 10;
         maxBuyinAmount = stakes.statcks[dropdownStake.value].minStack * 100;
         selectedBuyinAmount = GetSelectedBuyin();
+        if (selectedBuyinAmount == 0)
+        {
+            txtMessage.text = "Enter buyin amount first.";
+            return;
+        }
+        txtMessage.text = string.Empty;
         seat = GetSelectedSeat();
 
         LobbyPanel lobbyPanel = UIManager.Instance.lobbyPanel;
@@ -152,8 +158,10 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
         }
         else
         {
-            // double.Parse uses the current culture and throws on empty or non-numeric text.
-            return double.Parse(inputFieldBuyin.text);
+            // Empty or non-numeric text (in the current culture) gives 0, which OnSubmitButtonTap refuses.
+            double amount;
+            double.TryParse(inputFieldBuyin.text, out amount);
+            return amount;
         }
     }
 

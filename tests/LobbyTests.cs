@@ -39,6 +39,7 @@ namespace Tests
                 {
                     new[] { "", "Enter buyin amount first." },
                     new[] { "49", "Insufficient chips to play in this room." },
+                    new[] { "abc", "Enter buyin amount first." },
                     new[] { "100001", "Insufficient chips to play in this room." },
                 };
                 foreach (string[] buyin in refused)
