@@ -573,9 +573,10 @@ public class LobbyPanel : Singleton<LobbyPanel>
 
         selectedBuyinAmount = GetSelectedBuyin();
 
-        // The minimum buy-in is ten times the stake's minStack. For a 5/10 stake that is 50 chips,
-        // and the maximum set below is 500.
+        // The minimum buy-in is ten times the stake's minStack and the maximum a hundred times. For
+        // a 5/10 stake that is 50 and 500 chips.
         minBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 10.0);
+        maxBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 100.0);
          
         if(selectedBuyinAmount == 0)
         {
@@ -592,6 +593,12 @@ public class LobbyPanel : Singleton<LobbyPanel>
             return;
         }
 
+        if (selectedBuyinAmount > maxBuyinAmount)
+        {
+            txtMessage.text = "Buyin amount is more than the maximum.";
+            return;
+        }
+
         txtMessage.text = string.Empty;
 
         // The stake's minStack is used as the small blind and maxStack as the big blind, so a
@@ -599,8 +606,6 @@ public class LobbyPanel : Singleton<LobbyPanel>
         smallBlind = stakes.statcks[dropdownStake.value].minStack;
 
         bigBlind =  stakes.statcks[dropdownStake.value].maxStack;
-
-        maxBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 100.0);
 
         selectedBuyinAmount = selectedBuyinAmount > Constants.Player.PlayerInfo.chips ? Constants.Player.PlayerInfo.chips : selectedBuyinAmount;
 

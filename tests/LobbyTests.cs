@@ -40,6 +40,7 @@ namespace Tests
                     new[] { "", "Enter buyin amount first." },
                     new[] { "49", "Insufficient chips to play in this room." },
                     new[] { "abc", "Enter buyin amount first." },
+                    new[] { "501", "Buyin amount is more than the maximum." },
                     new[] { "100001", "Insufficient chips to play in this room." },
                 };
                 foreach (string[] buyin in refused)
