@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -143,6 +144,13 @@ namespace Tests
             Run(buyin > 0 ? "type LobbyPanel.inputFieldBuyin " + buyin : "set LobbyPanel.toggleMinBuyin on", "tap LobbyPanel.btnSubmit");
             TickUntil(() => UI.texasGamePanel.GetOwnPlayer() != null);
             return UI.texasGamePanel.GetOwnPlayer();
+        }
+
+        /// <summary>The server's UpdatePlayerChips to the player (demo_user) outside a table.</summary>
+        public void SetChips(long chips)
+        {
+            Server.EmitToPlayerTable("UpdatePlayerChips", new Dictionary<string, object> { { "playerId", "player1" }, { "chips", chips } });
+            TickUntil(() => Constants.Player.PlayerInfo.chips == chips);
         }
 
         /// <summary>Seats bob (1,000 chips) beside the player, at seat 1, and waits for him.</summary>

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -82,13 +81,13 @@ namespace Tests
                 game.Run("tap LobbyPanel.OnTexasGameButtonTap");
                 Assert.Equal(new[] { "1003 Texas Fast 25/50 0/5 250" }, ListedRows(game));
 
-                SetChips(game, 200);
+                game.SetChips(200);
                 game.Run("tap TableRowObject.OnTableRowSelect");
                 Assert.Equal("You do not have enough chips to play in this table.", game.Message);
                 Assert.False(game.UI.texasGamePanel.gameObject.activeSelf);
 
                 // The refused pick does not steer the cash game form: it seats at a table of its stakes.
-                SetChips(game, 100000);
+                game.SetChips(100000);
                 game.Run("tap UIManager.OnMessageOkButtonTap", "type LobbyPanel.inputFieldBuyin 300", "tap LobbyPanel.OnSubmitButtonTap");
                 game.TickUntil(() => !string.IsNullOrEmpty(Constants.Poker.TableId));
                 Assert.NotEqual("room3", Constants.Poker.TableId);
@@ -203,13 +202,6 @@ namespace Tests
                 room = UnityEngine.JsonUtility.FromJson<PokerEventResponse<PokerTable>>(new JSONArray(packet.ToString()).getString(0)).result);
             game.TickUntil(() => room != null);
             return room;
-        }
-
-        /// <summary>The server's UpdatePlayerChips to the player in the lobby.</summary>
-        private static void SetChips(Game game, long chips)
-        {
-            game.Server.EmitToPlayerTable("UpdatePlayerChips", new Dictionary<string, object> { { "playerId", "player1" }, { "chips", chips } });
-            game.TickUntil(() => Constants.Player.PlayerInfo.chips == chips);
         }
 
         private static string Payouts(SngTournamentPanel sng)

@@ -83,7 +83,7 @@ namespace Tests
                 using (Game game = new Game())
                 {
                     // Texas is submitted after a look at the Omaha room list.
-                    PokerPlayer own = game.SitAtCashTable(1000, omaha ? "tap LobbyPanel.btnOmahaGameType" : "tap LobbyPanel.OnOmahaGameButtonTap");
+                    PokerPlayer own = game.SitAtCashTable(500, omaha ? "tap LobbyPanel.btnOmahaGameType" : "tap LobbyPanel.OnOmahaGameButtonTap");
                     PokerPlayer bob = game.SeatBob();
                     PokerCard[] ownCards = { own.ownPlayerCard1, own.ownPlayerCard2, own.ownPlayerCard3, own.ownPlayerCard4 };
                     int dealt = omaha ? 4 : 2;
@@ -92,7 +92,7 @@ namespace Tests
                     game.TickUntil(() => Bet.gameObject.activeSelf && own.imgStrengthMeter.fillAmount > 0);
                     Assert.Equal(own.playerInfo.cards.Take(dealt), ownCards.Take(dealt).Select(c => c.currentCard));
                     Assert.True(bob.otherPlayerCard1.gameObject.activeSelf && string.IsNullOrEmpty(bob.otherPlayerCard1.currentCard));
-                    Assert.Equal(new long[] { 10, 10, 990 }, new[] { own.BetAmount, bob.BetAmount, own.BuyInAmount });
+                    Assert.Equal(new long[] { 10, 10, 490 }, new[] { own.BetAmount, bob.BetAmount, own.BuyInAmount });
                     Assert.True(own.imgDealer.gameObject.activeSelf && !bob.imgDealer.gameObject.activeSelf);
                     Assert.True(Bet.btnCheck.gameObject.activeSelf && !Bet.btnCall.gameObject.activeSelf);
 
@@ -105,9 +105,9 @@ namespace Tests
                         game.Run("tap BetPanel.btnCheck");
                     }
 
-                    game.TickUntil(() => own.BuyInAmount + bob.BuyInAmount == 2000);
-                    PokerPlayer winner = own.BuyInAmount == 1035 ? own : bob;
-                    Assert.Equal(1035, winner.BuyInAmount);
+                    game.TickUntil(() => own.BuyInAmount + bob.BuyInAmount == 1500);
+                    PokerPlayer winner = own.BuyInAmount == 535 ? own : bob;
+                    Assert.Equal(winner == own ? 535 : 1035, winner.BuyInAmount);
                     Assert.True(winner.txtWinnerHandRank.transform.parent.gameObject.activeSelf);
                     Assert.NotEmpty(winner.txtWinnerHandRank.text);
                     Assert.Contains(winner.playerInfo.playerName + "</color> won 70 chips with", Table.historyPanel.txtHistory.text);
@@ -130,7 +130,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                PokerPlayer own = game.SitAtCashTable(1000);
+                PokerPlayer own = game.SitAtCashTable(500);
                 game.SeatBob();
 
                 game.TickUntil(() => Table.preBetButtonsPanel.gameObject.activeSelf);
@@ -148,7 +148,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                PokerPlayer own = game.SitAtCashTable(1000);
+                PokerPlayer own = game.SitAtCashTable(500);
                 game.Run("tap TexasGameManager.btnMessage", "type ChatPanel.inputFieldChat", "wait 0.3");
                 Assert.Equal(string.Empty, Table.chatPanel.txtChatHistory.text);
 
@@ -165,7 +165,9 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.SitAtCashTable(99995);
+                game.Login();
+                game.SetChips(505);
+                game.SitAtCashTable(500);
                 Assert.Equal("Total Chips\n5", Table.txtTotalChips.text);
 
                 game.Run("tap TexasGameManager.btnTip");
@@ -210,7 +212,7 @@ namespace Tests
                 game.TickUntil(() => Table.txtGameId.text == "Game ID : 1");
                 game.LeaveTable();
 
-                PokerPlayer own = game.SitAtCashTable(1000, "set LobbyPanel.dropdownStake 0");
+                PokerPlayer own = game.SitAtCashTable(500, "set LobbyPanel.dropdownStake 0");
                 game.SeatBob();
                 game.TickUntil(() => Table.preBetButtonsPanel.gameObject.activeSelf);
                 game.Run("set PreBetButtonsPanel.toggleCheck on");
@@ -220,14 +222,14 @@ namespace Tests
                 Assert.True(Bet.gameObject.activeSelf);
                 Assert.Equal("90", Bet.txtCallAmount.text);
                 Assert.True(Bet.btnCall.gameObject.activeSelf && Bet.btnCall.interactable && !Bet.btnCheck.gameObject.activeSelf);
-                Assert.Equal(new[] { 95f, 990f }, new[] { Bet.sliderRaise.minValue, Bet.sliderRaise.maxValue });
+                Assert.Equal(new[] { 95f, 490f }, new[] { Bet.sliderRaise.minValue, Bet.sliderRaise.maxValue });
 
-                // To 2,000, past the own 990: all in, no slider and no call.
+                // To 2,000, past the own 490: all in, no slider and no call.
                 Raise(game, 1900, 0);
                 Assert.Equal(new[] { "ALLIN", string.Empty }, new[] { Bet.txtRaiseButton.text, Bet.txtCallAmount.text });
                 Assert.False(Bet.sliderRaise.transform.parent.gameObject.activeSelf);
                 Assert.False(Bet.btnCall.interactable);
-                Assert.Equal(990, own.BuyInAmount);
+                Assert.Equal(490, own.BuyInAmount);
             }
         }
 
