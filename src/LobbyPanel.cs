@@ -111,8 +111,11 @@ public class LobbyPanel : Singleton<LobbyPanel>
             JSONArray jsnarr = new JSONArray(packet.ToString());
             var result = JsonUtility.FromJson<PokerEventResponse<PlayerLoginResponse>>(jsnarr.getString(0));
 
-            // The cached player info is replaced even when the reply's result is null.
-            Constants.Player.PlayerInfo = result.result;
+            // The cached player info is kept when the reply's result is null.
+            if (result.result != null)
+            {
+                Constants.Player.PlayerInfo = result.result;
+            }
 
             if (Constants.Player.PlayerInfo != null)
             {
@@ -165,6 +168,11 @@ public class LobbyPanel : Singleton<LobbyPanel>
         {
             OnLogoutButtonTap();
         }
+    }
+
+    void OnDestroy()
+    {
+        UIManager.updateChips -= OnUpdateChips;
     }
 
     void OnUpdateChips()
@@ -840,7 +848,10 @@ public class LobbyPanel : Singleton<LobbyPanel>
 
         dropdownStake.options = stackList;
         
-        OnStakeDropdownValueChanged();
+        if (stakes.statcks.Count > 0)
+        {
+            OnStakeDropdownValueChanged();
+        }
     }
 
     void SetGameTypeBgImage()
