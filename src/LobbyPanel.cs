@@ -111,8 +111,11 @@ public class LobbyPanel : Singleton<LobbyPanel>
             JSONArray jsnarr = new JSONArray(packet.ToString());
             var result = JsonUtility.FromJson<PokerEventResponse<PlayerLoginResponse>>(jsnarr.getString(0));
 
-            // The cached player info is replaced even when the reply's result is null.
-            Constants.Player.PlayerInfo = result.result;
+            // The cached player info is kept when the reply's result is null.
+            if (result.result != null)
+            {
+                Constants.Player.PlayerInfo = result.result;
+            }
 
             if (Constants.Player.PlayerInfo != null)
             {
@@ -165,6 +168,11 @@ public class LobbyPanel : Singleton<LobbyPanel>
         {
             OnLogoutButtonTap();
         }
+    }
+
+    void OnDestroy()
+    {
+        UIManager.updateChips -= OnUpdateChips;
     }
 
     void OnUpdateChips()
@@ -573,9 +581,10 @@ public class LobbyPanel : Singleton<LobbyPanel>
 
         selectedBuyinAmount = GetSelectedBuyin();
 
-        // The minimum buy-in is ten times the stake's minStack. For a 5/10 stake that is 50 chips,
-        // and the maximum set below is 500.
+        // The minimum buy-in is ten times the stake's minStack and the maximum a hundred times. For
+        // a 5/10 stake that is 50 and 500 chips.
         minBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 10.0);
+        maxBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 100.0);
          
         if(selectedBuyinAmount == 0)
         {
@@ -592,6 +601,12 @@ public class LobbyPanel : Singleton<LobbyPanel>
             return;
         }
 
+        if (selectedBuyinAmount > maxBuyinAmount)
+        {
+            txtMessage.text = "Buyin amount is more than the maximum.";
+            return;
+        }
+
         txtMessage.text = string.Empty;
 
         // The stake's minStack is used as the small blind and maxStack as the big blind, so a
@@ -599,8 +614,6 @@ public class LobbyPanel : Singleton<LobbyPanel>
         smallBlind = stakes.statcks[dropdownStake.value].minStack;
 
         bigBlind =  stakes.statcks[dropdownStake.value].maxStack;
-
-        maxBuyinAmount = (stakes.statcks[dropdownStake.value].minStack * 100.0);
 
         selectedBuyinAmount = selectedBuyinAmount > Constants.Player.PlayerInfo.chips ? Constants.Player.PlayerInfo.chips : selectedBuyinAmount;
 
@@ -835,7 +848,10 @@ public class LobbyPanel : Singleton<LobbyPanel>
 
         dropdownStake.options = stackList;
         
-        OnStakeDropdownValueChanged();
+        if (stakes.statcks.Count > 0)
+        {
+            OnStakeDropdownValueChanged();
+        }
     }
 
     void SetGameTypeBgImage()
@@ -846,9 +862,8 @@ public class LobbyPanel : Singleton<LobbyPanel>
     }
 
     /// <summary>
-    /// Min and max toggles take precedence over typed text. An empty field returns 0, which
-    /// OnSubmitButtonTap treats as "no amount entered". double.Parse throws on text that is not a
-    /// number.
+    /// Min and max toggles take precedence over typed text. An empty field, or text that is not a
+    /// number, returns 0, which OnSubmitButtonTap treats as "no amount entered".
     /// </summary>
     double GetSelectedBuyin()
     {
@@ -868,7 +883,9 @@ public class LobbyPanel : Singleton<LobbyPanel>
         }
         else
         {
-            return double.Parse(inputFieldBuyin.text);
+            double amount;
+            double.TryParse(inputFieldBuyin.text, out amount);
+            return amount;
         }
 
     }
