@@ -125,8 +125,8 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		set
 		{
 			_isOwnPlayer = value;
-			ownPlayerObjects.SetActive (false);
-			otherPlayerObjects.SetActive (true);
+			ownPlayerObjects.SetActive (value);
+			otherPlayerObjects.SetActive (!value);
 		}
 	}
 
@@ -931,7 +931,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		}
 		instantiatedObjectsList.Remove (amountObj);
 		Destroy (amountObj);
-		UIManager.Instance.texasGamePanel.PotAmount = 1000;
+		UIManager.Instance.texasGamePanel.PotAmount += BetAmount;
 	}
 
     IEnumerator DisplayChatMessage()

@@ -95,6 +95,11 @@ namespace Tests
                     Assert.Equal(new long[] { 10, 10, 990 }, new[] { own.BetAmount, bob.BetAmount, own.BuyInAmount });
                     Assert.True(own.imgDealer.gameObject.activeSelf && !bob.imgDealer.gameObject.activeSelf);
                     Assert.True(Bet.btnCheck.gameObject.activeSelf && !Bet.btnCall.gameObject.activeSelf);
+                    Assert.True(own.ownPlayerObjects.activeSelf && !own.otherPlayerObjects.activeSelf && bob.otherPlayerObjects.activeSelf);
+                    // The own bet moved to the pot adds to it.
+                    own.MoveBetAmountToPot();
+                    game.Tick(0.5f);
+                    Assert.Equal(10, Table.PotAmount);
 
                     game.Run("tap BetPanel.raiseSliderPlusButton", "tap BetPanel.raiseSliderPlusButton", "tap BetPanel.btnRaise");
                     game.TickUntil(() => own.BetAmount == 35);
