@@ -48,7 +48,7 @@ public class ChatPanel : Singleton<ChatPanel>
 
     public void OnChatMessageReceived(string sender, string message)
     {
-        txtChatHistory.text += sender + " : <color>" + message + "</color>\n";
+        txtChatHistory.text += sender + " : <color=red>" + message + "</color>\n";
     }
 
 }

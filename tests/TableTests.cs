@@ -159,7 +159,7 @@ namespace Tests
 
                 game.Run("type ChatPanel.inputFieldChat hello table");
                 game.TickUntil(() => Table.chatPanel.txtChatHistory.text.Length > 0);
-                Assert.Equal("demo_user : <color>hello table</color>\n", Table.chatPanel.txtChatHistory.text);
+                Assert.Equal("demo_user : <color=red>hello table</color>\n", Table.chatPanel.txtChatHistory.text);
                 Assert.Equal("hello table", own.txtChatMessage.text);
                 Assert.Equal(string.Empty, Table.chatPanel.inputFieldChat.text);
             }
