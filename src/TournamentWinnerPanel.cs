@@ -29,8 +29,8 @@ public class TournamentWinnerPanel : MonoBehaviour
     #region Private Methods
     public void DisplayTournamentWinners(TournamentWinner tournamentWinners)
     {
-        winnerObjectList = new List<TournamentWinnerObj>();
         DestroyAllObjects();
+        winnerObjectList = new List<TournamentWinnerObj>();
         int rankCounter = 1;
         (tournamentWinners.winner).ForEach((obj) =>
         {

@@ -106,6 +106,9 @@ namespace Tests
                 Assert.Equal(new[] { "1.|demo_user|50%|300", "2.|bob|30%|180" },
                     rows.Select(r => r.txtRank.text + "|" + r.txtName.text + "|" + r.txtPercentage.text + "|" + r.txtChips.text));
                 game.TickUntil(() => rows[0].imgPic.sprite != null && rows[0].imgPic.sprite.texture.width == game.UI.ttt.width);
+                // Shown again: the new rows replace the old.
+                game.Emit("TournamentFinished", "{\"winner\":[{\"playerName\":\"bob\",\"winningPer\":30,\"amount\":180}]}");
+                Assert.Single(winners.contentParent.Cast<Transform>());
 
                 game.Run("tap TournamentWinnerPanel.btnClose");
                 game.TickUntil(() => game.UI.lobbyPanel.gameObject.activeSelf && !game.UI.IsLoadingSomething);
