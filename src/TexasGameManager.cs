@@ -502,6 +502,14 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
             PotAmount = response.result.gameHistory.potAmount;
 
+            // The replay below rebuilds the bets and the round log from nothing, so what a
+            // resubscribe finds already shown is not counted twice.
+            HistoryManager.GetInstance().ResetHistory();
+            foreach (PokerPlayer plr in UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList)
+            {
+                plr.BetAmount = 0;
+            }
+
             // Replays each past action in order. Bets from earlier rounds only update fold or
             // all-in status and the history log, not the bet shown in front of the player.
             for (int i = 0; i < response.result.gameHistory.history.Count; i++)

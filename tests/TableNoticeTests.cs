@@ -130,12 +130,15 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.SitAtCashTable(500);
+                PokerPlayer own = game.SitAtCashTable(500);
                 TexasGameManager table = game.UI.texasGamePanel;
+                // The blinds are posted while paused: the replay on resume does not add them again.
+                game.Run("pause");
                 PokerPlayer bob = game.SeatBob();
                 game.TickUntil(() => table.betPanel.gameObject.activeSelf);
-                PokerPlayer own = table.GetOwnPlayer();
+                game.Run("resume", "wait 0.3");
                 string before = Bets(own, bob);
+                Assert.Equal("10/490 10/990", before);
 
                 game.Run("pause");
                 Assert.False(own.txtBetAmount.transform.parent.gameObject.activeSelf);
