@@ -2463,7 +2463,8 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
 
                 Vector3 fromPos = txtPotAmount.transform.parent.position;
-                Vector3 toPos = winnerPlayer.txtOtherPlayerBuyinAmount.transform.position;
+                // A winner who has left the table has no seat: the chips stay at the pot.
+                Vector3 toPos = winnerPlayer != null ? winnerPlayer.txtOtherPlayerBuyinAmount.transform.position : fromPos;
 
                 SoundManager.Instance.PlayChipSound();
 
@@ -2486,7 +2487,10 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     StartCoroutine(DisplayRackAmountAnimation(wnrObj.rackAmount, fromPos, imgDealer.transform.position));
                 }
 
-                winnerPlayer.BuyInAmount += wnrObj.amount;
+                if (winnerPlayer != null)
+                {
+                    winnerPlayer.BuyInAmount += wnrObj.amount;
+                }
 
                 Destroy(potChipsObj, 0.25f);
             }
@@ -2563,7 +2567,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 Destroy(potChipsObj, 0.25f);
             }
 
-            if (winnerPlayer.imgWinner.gameObject.activeSelf)
+            if (winnerPlayer != null && winnerPlayer.imgWinner.gameObject.activeSelf)
             {
                 SoundManager.Instance.PlayWinSound();
             }

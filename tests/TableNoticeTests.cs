@@ -201,11 +201,12 @@ namespace Tests
                 game.Tick(1f);
                 Assert.Equal("400|1,300|300", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat) + "|" + table.txtPotAmount.text);
 
-                game.Emit("GameFinished", "{\"winners\":[" +
+                // A main-pot winner who has left is passed over.
+                game.Emit("GameFinished", "{\"winners\":[" + Winner("gone", "carol", 100, 5, -1, 0) + "," +
                     Winner("player1", "demo_user", 300, ownSeat, -1, 0) + "," +
                     Winner(bob.playerId, "bob", 1300, bobSeat, bobSeat, 0) + "," +
                     Winner("player1", "demo_user", 250, ownSeat, ownSeat, 50) + "]}");
-                game.Tick(11f);
+                game.Tick(15f);
                 Assert.Equal(ownStack + 550, own.BuyInAmount);
                 Assert.Equal(bobStack + 1300, bob.BuyInAmount);
                 Assert.Equal("100|", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat));
