@@ -872,8 +872,8 @@ public class PokerPlayer : Singleton<PokerPlayer>
         {
             WWW w = new WWW(playerInfo.player.profilePic);
             yield return w;
-            // An empty URL after the request counts as a failure and gives the default picture.
-            if (w.url.Equals(string.Empty))
+            // A request that ends with an error gives the default picture.
+            if (!string.IsNullOrEmpty(w.error))
             {
                 GetProfileImageResponseReceived();
             }
@@ -886,7 +886,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
         {
             WWW w = new WWW(Constants.PokerAPI.BaseUrl + playerInfo.player.profilePic);
             yield return w;
-            if (w.url.Equals(string.Empty))
+            if (!string.IsNullOrEmpty(w.error))
             {
                 GetProfileImageResponseReceived();
             }
@@ -1017,13 +1017,13 @@ public class PokerPlayer : Singleton<PokerPlayer>
 			otherPlayerCard2.ResetImage ();
 			otherPlayerCard2.Close ();
 			ownPlayerCard1.ResetImage ();
-			ownPlayerCard1.gameObject.SetActive (false);
 			ownPlayerCard2.ResetImage ();
-			ownPlayerCard2.gameObject.SetActive (false);
-			// The clone flies while the real card views stay hidden, so the seat shows no cards
-			// once it has folded.
+			// The clone is made before the real card views are hidden, so it shows the cards; it
+			// flies while they stay hidden, so the seat shows no cards once it has folded.
 			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject) as GameObject;
 			cards.SetActive (true);
+			ownPlayerCard1.gameObject.SetActive (false);
+			ownPlayerCard2.gameObject.SetActive (false);
 			instantiatedObjectsList.Add (cards);
 			if (playerId.Equals(PokerAPIManager.Instance.playerId))
 			{
@@ -1062,15 +1062,15 @@ public class PokerPlayer : Singleton<PokerPlayer>
 			otherPlayerCard4.ResetImage ();
 			otherPlayerCard4.Close ();
 			ownPlayerCard1.ResetImage ();
-			ownPlayerCard1.gameObject.SetActive (false);
 			ownPlayerCard2.ResetImage ();
-			ownPlayerCard2.gameObject.SetActive (false);
 			ownPlayerCard3.ResetImage ();
-			ownPlayerCard3.gameObject.SetActive (false);
 			ownPlayerCard4.ResetImage ();
-			ownPlayerCard4.gameObject.SetActive (false);
 			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject) as GameObject;
 			cards.SetActive (true);
+			ownPlayerCard1.gameObject.SetActive (false);
+			ownPlayerCard2.gameObject.SetActive (false);
+			ownPlayerCard3.gameObject.SetActive (false);
+			ownPlayerCard4.gameObject.SetActive (false);
 			instantiatedObjectsList.Add (cards);
 			if (playerId.Equals(PokerAPIManager.Instance.playerId))
 			{
