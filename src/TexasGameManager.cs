@@ -369,6 +369,8 @@ public class TexasGameManager : Singleton<TexasGameManager>
         gameSocket.Off("RoomToCloseOneHour", OnRoomToCloseOneHour);
         gameSocket.Off("RoomToCloseHalfHour", OnRoomToCloseHalfHour);
 
+        gameSocket.Off("PlayerSidePot", OnPlayerSidePotReceived);
+
         gameSocket.Off("RevertPoint", OnRevertPointReceived);
 
         gameSocket.Off("TournamentFinished", OnTournamnetFinished);
@@ -641,7 +643,9 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         Log("OnTableCardsInfoReceived  : " + packet.ToString());
 
-        JSON_Object jsonObject = new JSON_Object(packet.ToString());
+        JSONArray jsonArray = new JSONArray(packet.ToString());
+
+        JSON_Object jsonObject = new JSON_Object(jsonArray.getString(2));
 
         tableCardsData = JsonUtility.FromJson<PokerTableCards>(jsonObject.getString("cards"));
     }
@@ -890,11 +894,13 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         if (response.status.Equals("success"))
         {
+            // Cleared before the close, so OnDisable does not send a second leave.
+            HasJoinedRoom = false;
+
             UIManager.Instance.texasGamePanel.Close();
 
             UIManager.Instance.lobbyPanel.Open();
 
-            HasJoinedRoom = false;
             btnMessage.interactable = btnMessage2.interactable = HasJoinedRoom;
 
             btnRebuy.interactable = HasJoinedRoom;
@@ -2170,6 +2176,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             {
                 Vector3 playerPos = seatButtonsList[i].transform.position = playerPositionsList[i].position;
                 playersList[i].transform.position = playerPos;
+                playersList[i].imgDealer.transform.position = dealerPositionsList[i].position;
                 playersList[i].txtBetAmount.transform.parent.position = playerBetAmountPositionsList[i].position;
                 sidePotImageList[i].transform.position = playerSidePotAmountPositionList[i].position;
             }
@@ -2180,6 +2187,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             {
                 Vector3 playerPos = OMASeatButtonsList[i].transform.position = OMAPlayerPositionsList[i].position;
                 OMAPlayersList[i].transform.position = playerPos;
+                OMAPlayersList[i].imgDealer.transform.position = OMADealerPositionsList[i].position;
                 OMAPlayersList[i].txtBetAmount.transform.parent.position = OMAPlayerBetAmountPositionsList[i].position;
                 sidePotImageList[i].transform.position = playerSidePotAmountPositionList[i].position;
             }
