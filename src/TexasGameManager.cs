@@ -369,6 +369,8 @@ public class TexasGameManager : Singleton<TexasGameManager>
         gameSocket.Off("RoomToCloseOneHour", OnRoomToCloseOneHour);
         gameSocket.Off("RoomToCloseHalfHour", OnRoomToCloseHalfHour);
 
+        gameSocket.Off("PlayerSidePot", OnPlayerSidePotReceived);
+
         gameSocket.Off("RevertPoint", OnRevertPointReceived);
 
         gameSocket.Off("TournamentFinished", OnTournamnetFinished);
@@ -502,6 +504,14 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
             PotAmount = response.result.gameHistory.potAmount;
 
+            // The replay below rebuilds the bets and the round log from nothing, so what a
+            // resubscribe finds already shown is not counted twice.
+            HistoryManager.GetInstance().ResetHistory();
+            foreach (PokerPlayer plr in UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList)
+            {
+                plr.BetAmount = 0;
+            }
+
             // Replays each past action in order. Bets from earlier rounds only update fold or
             // all-in status and the history log, not the bet shown in front of the player.
             for (int i = 0; i < response.result.gameHistory.history.Count; i++)
@@ -633,7 +643,9 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         Log("OnTableCardsInfoReceived  : " + packet.ToString());
 
-        JSON_Object jsonObject = new JSON_Object(packet.ToString());
+        JSONArray jsonArray = new JSONArray(packet.ToString());
+
+        JSON_Object jsonObject = new JSON_Object(jsonArray.getString(2));
 
         tableCardsData = JsonUtility.FromJson<PokerTableCards>(jsonObject.getString("cards"));
     }
@@ -882,11 +894,13 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         if (response.status.Equals("success"))
         {
+            // Cleared before the close, so OnDisable does not send a second leave.
+            HasJoinedRoom = false;
+
             UIManager.Instance.texasGamePanel.Close();
 
             UIManager.Instance.lobbyPanel.Open();
 
-            HasJoinedRoom = false;
             btnMessage.interactable = btnMessage2.interactable = HasJoinedRoom;
 
             btnRebuy.interactable = HasJoinedRoom;
@@ -2162,6 +2176,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             {
                 Vector3 playerPos = seatButtonsList[i].transform.position = playerPositionsList[i].position;
                 playersList[i].transform.position = playerPos;
+                playersList[i].imgDealer.transform.position = dealerPositionsList[i].position;
                 playersList[i].txtBetAmount.transform.parent.position = playerBetAmountPositionsList[i].position;
                 sidePotImageList[i].transform.position = playerSidePotAmountPositionList[i].position;
             }
@@ -2172,6 +2187,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             {
                 Vector3 playerPos = OMASeatButtonsList[i].transform.position = OMAPlayerPositionsList[i].position;
                 OMAPlayersList[i].transform.position = playerPos;
+                OMAPlayersList[i].imgDealer.transform.position = OMADealerPositionsList[i].position;
                 OMAPlayersList[i].txtBetAmount.transform.parent.position = OMAPlayerBetAmountPositionsList[i].position;
                 sidePotImageList[i].transform.position = playerSidePotAmountPositionList[i].position;
             }
@@ -2455,7 +2471,8 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
 
                 Vector3 fromPos = txtPotAmount.transform.parent.position;
-                Vector3 toPos = winnerPlayer.txtOtherPlayerBuyinAmount.transform.position;
+                // A winner who has left the table has no seat: the chips stay at the pot.
+                Vector3 toPos = winnerPlayer != null ? winnerPlayer.txtOtherPlayerBuyinAmount.transform.position : fromPos;
 
                 SoundManager.Instance.PlayChipSound();
 
@@ -2478,7 +2495,10 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     StartCoroutine(DisplayRackAmountAnimation(wnrObj.rackAmount, fromPos, imgDealer.transform.position));
                 }
 
-                winnerPlayer.BuyInAmount += wnrObj.amount;
+                if (winnerPlayer != null)
+                {
+                    winnerPlayer.BuyInAmount += wnrObj.amount;
+                }
 
                 Destroy(potChipsObj, 0.25f);
             }
@@ -2555,7 +2575,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 Destroy(potChipsObj, 0.25f);
             }
 
-            if (winnerPlayer.imgWinner.gameObject.activeSelf)
+            if (winnerPlayer != null && winnerPlayer.imgWinner.gameObject.activeSelf)
             {
                 SoundManager.Instance.PlayWinSound();
             }

@@ -106,6 +106,9 @@ namespace Tests
                 Assert.Equal(new[] { "1.|demo_user|50%|300", "2.|bob|30%|180" },
                     rows.Select(r => r.txtRank.text + "|" + r.txtName.text + "|" + r.txtPercentage.text + "|" + r.txtChips.text));
                 game.TickUntil(() => rows[0].imgPic.sprite != null && rows[0].imgPic.sprite.texture.width == game.UI.ttt.width);
+                // Shown again: the new rows replace the old.
+                game.Emit("TournamentFinished", "{\"winner\":[{\"playerName\":\"bob\",\"winningPer\":30,\"amount\":180}]}");
+                Assert.Single(winners.contentParent.Cast<Transform>());
 
                 game.Run("tap TournamentWinnerPanel.btnClose");
                 game.TickUntil(() => game.UI.lobbyPanel.gameObject.activeSelf && !game.UI.IsLoadingSomething);
@@ -127,12 +130,15 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.SitAtCashTable(500);
+                PokerPlayer own = game.SitAtCashTable(500);
                 TexasGameManager table = game.UI.texasGamePanel;
+                // The blinds are posted while paused: the replay on resume does not add them again.
+                game.Run("pause");
                 PokerPlayer bob = game.SeatBob();
                 game.TickUntil(() => table.betPanel.gameObject.activeSelf);
-                PokerPlayer own = table.GetOwnPlayer();
+                game.Run("resume", "wait 0.3");
                 string before = Bets(own, bob);
+                Assert.Equal("10/490 10/990", before);
 
                 game.Run("pause");
                 Assert.False(own.txtBetAmount.transform.parent.gameObject.activeSelf);
@@ -195,11 +201,12 @@ namespace Tests
                 game.Tick(1f);
                 Assert.Equal("400|1,300|300", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat) + "|" + table.txtPotAmount.text);
 
-                game.Emit("GameFinished", "{\"winners\":[" +
+                // A main-pot winner who has left is passed over.
+                game.Emit("GameFinished", "{\"winners\":[" + Winner("gone", "carol", 100, 5, -1, 0) + "," +
                     Winner("player1", "demo_user", 300, ownSeat, -1, 0) + "," +
                     Winner(bob.playerId, "bob", 1300, bobSeat, bobSeat, 0) + "," +
                     Winner("player1", "demo_user", 250, ownSeat, ownSeat, 50) + "]}");
-                game.Tick(11f);
+                game.Tick(15f);
                 Assert.Equal(ownStack + 550, own.BuyInAmount);
                 Assert.Equal(bobStack + 1300, bob.BuyInAmount);
                 Assert.Equal("100|", SidePot(table, ownSeat) + "|" + SidePot(table, bobSeat));
