@@ -845,7 +845,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         json.put("lastname", lastName);
         json.put("mobile", mobile);
         json.put("gender", gender);
-        json.put("profilePic", texture != null ? Convert.ToBase64String(texture.EncodeToPNG()) : string.Empty);
+        json.put("profilePic", texture != null ? texture.EncodeToPNG() : null);
 
         Log("UpdateProfile  : " + json.toString());
         UIManager.Instance.socketManager.Socket.Emit("UpdateProfile", Json.Decode(json.toString()));
@@ -884,7 +884,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
     public void UpdateProfileImage(string firstName, string lastName, string email, string username, string mobile, string gender, Texture2D texture = null)
     {
         JSON_Object json = new JSON_Object();
-        json.put("profilePic", texture != null ? Convert.ToBase64String(texture.EncodeToPNG()) : string.Empty);
+        json.put("profilePic", texture != null ? texture.EncodeToPNG() : null);
 
         if (HasInternetConnection())
         {
