@@ -220,7 +220,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
                 }
                 else
                 {
-                    newTableObj = Instantiate(tableRowPrefab).GetComponent<TableRowObject>();
+                    newTableObj = Instantiate(tableRowPrefab);
                     newTableObj.tableId = result.result[i].roomId;
                     newTableObj.txtId.text = result.result[i].tableNumber;
                     newTableObj.txtName.text = result.result[i].roomName;

@@ -19,7 +19,7 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
 
                 base.TryGetValue(key, out val);
 
-                return (val);
+                return val;
             }
         }
 

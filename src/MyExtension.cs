@@ -70,7 +70,7 @@ using UnityEngine.UI;
         public static void SetImageFromUrl(this Image img, string url)
         {
             Debug.LogError(string.Empty + url);
-            Singleton<Utility>.Instance.DownloadImage(url, img, true);
+            Utility.Instance.DownloadImage(url, img, true);
         }
     }
     #endregion

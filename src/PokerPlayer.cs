@@ -57,7 +57,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	[SerializeField]
 	private Sprite spDefaultProfileImage;
 
-	BestHTTP.SocketIO.Socket gameSocket;
+	Socket gameSocket;
 	#endregion
 
 	#region Properties
@@ -211,7 +211,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	void TexasGameManager_setPlayerStatus ()
 	{
 		// A folded player keeps no bet in front of the seat.
-		if (playerInfo.folded == true)
+		if (playerInfo.folded)
 		{
 			BetAmount = 0;
 		}
@@ -233,7 +233,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	{
 		// The guard stops repeated turn events for the same player from restarting the fill. The
 		// flag is set inside the coroutine and cleared by StopTurnTimerAnimation.
-		if (isTurnTimerRunning == true)
+		if (isTurnTimerRunning)
 		{
 			return;
 		}
@@ -268,7 +268,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		{
 			if (UIManager.Instance.texasGamePanel.GetActivePlayersCount () > 1)
 			{
-				if (IsOwnPlayer == true)
+				if (IsOwnPlayer)
 				{
 					ownPlayerCard1.Open ();
 					ownPlayerCard1.DisplayCardWithoutAnimation (playerInfo.cards [0]);
@@ -291,7 +291,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		{
 			if (UIManager.Instance.texasGamePanel.GetActivePlayersCount () > 1)
 			{
-				if (IsOwnPlayer == true)
+				if (IsOwnPlayer)
 				{
 					ownPlayerCard1.Open ();
 					ownPlayerCard1.DisplayCardWithoutAnimation (playerInfo.cards [0]);
@@ -421,7 +421,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	/// </summary>
 	public void SetStrengthMeter (string handRank)
 	{
-		var value = Singleton<Utility>.Instance.GetHandRankStregthMeterValue(handRank);
+		var value = Utility.Instance.GetHandRankStregthMeterValue(handRank);
 		StopCoroutine ("AnimateStrengthMeter");
 		StartCoroutine ("AnimateStrengthMeter", value);
 	}
@@ -499,10 +499,10 @@ public class PokerPlayer : Singleton<PokerPlayer>
 
 	#region Network Callbacks
 
-    void OnChatMessageReceived(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnChatMessageReceived(Socket socket, Packet packet, params object[] arg)
     {
         // While chat is blocked, messages are dropped for every seat, not queued.
-        if (UIManager.Instance.texasGamePanel.IsChatBlocked == true)
+        if (UIManager.Instance.texasGamePanel.IsChatBlocked)
         {
             return;
         }
@@ -579,10 +579,10 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		imgSidePotAmount.Close ();
 	}
 
-    void OnPlayerCardsDataReceived(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnPlayerCardsDataReceived(Socket socket, Packet packet, params object[] arg)
     {
         // Inactive seats ignore the event, because the handler stays subscribed.
-        if (this.gameObject.activeSelf == false)
+        if (!this.gameObject.activeSelf)
         {
             return;
         }
@@ -611,7 +611,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 			// The history check posts the blind once per round, even if the cards event arrives
 			// again. For example, with a small blind of 50 and a balance of 1,000, the seat shows
 			// a bet of 50 and a balance of 950.
-			if (HistoryManager.GetInstance ().HasAnyHistoryOfAction (PokerPlayerAction.SmallBlind, UIManager.Instance.texasGamePanel.CurrentRound) == false)
+			if (!HistoryManager.GetInstance ().HasAnyHistoryOfAction (PokerPlayerAction.SmallBlind, UIManager.Instance.texasGamePanel.CurrentRound))
 			{
 				BetAmount = allPlayerCardsData.smallBlindChips;
                 BuyInAmount -= allPlayerCardsData.smallBlindChips;
@@ -625,7 +625,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		{
 			// Same rule for the big blind. With a big blind of 100 and a balance of 1,000, the
 			// seat shows a bet of 100 and a balance of 900.
-			if (HistoryManager.GetInstance ().HasAnyHistoryOfAction (PokerPlayerAction.BigBlind, UIManager.Instance.texasGamePanel.CurrentRound) == false)
+			if (!HistoryManager.GetInstance ().HasAnyHistoryOfAction (PokerPlayerAction.BigBlind, UIManager.Instance.texasGamePanel.CurrentRound))
 			{
 				BetAmount = allPlayerCardsData.bigBlindChips;
                 BuyInAmount -= allPlayerCardsData.bigBlindChips;
@@ -635,13 +635,13 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		}
 	}
 
-	void OnPlayerActionReceived(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+	void OnPlayerActionReceived(Socket socket, Packet packet, params object[] arg)
     {
 	}
 
-    void OnRoundComplete(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnRoundComplete(Socket socket, Packet packet, params object[] arg)
     {
-        if (this.gameObject.activeSelf == false)
+        if (!this.gameObject.activeSelf)
         {
             return;
         }
@@ -658,9 +658,9 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		StopTurnTimerAnimation ();
 	}
 
-    void OnNextTurnPlayer(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnNextTurnPlayer(Socket socket, Packet packet, params object[] arg)
     {
-        if (this.gameObject.activeSelf == false)
+        if (!this.gameObject.activeSelf)
         {
             return;
         }
@@ -713,7 +713,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
         }
 	}
 
-    void OnGameFinished(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnGameFinished(Socket socket, Packet packet, params object[] arg)
     {
 		Log ("----------Game Finished---------- "+ packet.ToString());
 		StopTurnTimerAnimation ();
@@ -767,7 +767,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
     /// Clears the seat for the next hand. Hold'em resets two card views per side and Omaha resets
     /// four. The winner label is faded to zero alpha so the next highlight starts from hidden.
     /// </summary>
-    void OnPokerResetGame(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] arg)
+    void OnPokerResetGame(Socket socket, Packet packet, params object[] arg)
     {
         Log("----------Poker Reset Game---------- " + packet.ToString());
         if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
@@ -822,7 +822,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
         imgSidePotAmount.Close();
     }
 
-    void OnPlayerGiveTipToDealer(Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
+    void OnPlayerGiveTipToDealer(Socket socket, Packet packet, params object[] args)
     {
 		Log ("OnPlayerGiveTipToDealer  : " + packet.ToString ());
 		// The event name is removed before parsing, and the tip payload is then read from index 1.
@@ -833,10 +833,10 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		string _id = jsonObject.getString("playerId");
 		long amount = jsonObject.getLong("chips");
 
-        if (_id.Equals(playerId) && this.gameObject.activeSelf == true)
+        if (_id.Equals(playerId) && this.gameObject.activeSelf)
         {
             // The tip is a clone of the pot chip display, so it looks like the pot amount.
-            GameObject tipObject = Instantiate(UIManager.Instance.texasGamePanel.txtPotAmount.transform.parent.gameObject) as GameObject;
+            GameObject tipObject = Instantiate(UIManager.Instance.texasGamePanel.txtPotAmount.transform.parent.gameObject);
             instantiatedObjectsList.Add(tipObject);
             tipObject.SetActive(true);
             tipObject.GetComponentInChildren<Text>(true).text = MyExtension.ConvertToCommaSeparatedValue(amount);
@@ -916,7 +916,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	{
 		// Waits one frame before cloning, so the clone starts from the current layout.
 		yield return 0;
-		GameObject amountObj = Instantiate (txtOtherPlayerBuyinAmount.transform.parent.gameObject) as GameObject;
+		GameObject amountObj = Instantiate (txtOtherPlayerBuyinAmount.transform.parent.gameObject);
 		instantiatedObjectsList.Add (amountObj);
 		amountObj.transform.SetParent (UIManager.Instance.texasGamePanel.instantiatedObjectsParent, false);
 		Vector3 fromPos = txtOtherPlayerBuyinAmount.transform.position;
@@ -972,7 +972,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	{
 		float animTimer = 0.25f;
 		// The hand-rank panel opens only when there is rank text to show.
-		if (txtWinnerHandRank.text.Equals (string.Empty) == false)
+		if (!txtWinnerHandRank.text.Equals (string.Empty))
 		{
 			txtWinnerHandRank.transform.parent.gameObject.SetActive(true);
 		}
@@ -1020,7 +1020,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 			ownPlayerCard2.ResetImage ();
 			// The clone is made before the real card views are hidden, so it shows the cards; it
 			// flies while they stay hidden, so the seat shows no cards once it has folded.
-			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject) as GameObject;
+			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject);
 			cards.SetActive (true);
 			ownPlayerCard1.gameObject.SetActive (false);
 			ownPlayerCard2.gameObject.SetActive (false);
@@ -1065,7 +1065,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 			ownPlayerCard2.ResetImage ();
 			ownPlayerCard3.ResetImage ();
 			ownPlayerCard4.ResetImage ();
-			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject) as GameObject;
+			GameObject cards = Instantiate (ownPlayerCard1.transform.parent.gameObject);
 			cards.SetActive (true);
 			ownPlayerCard1.gameObject.SetActive (false);
 			ownPlayerCard2.gameObject.SetActive (false);
@@ -1105,7 +1105,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
         }
 		Vector3 fromPos = txtBetAmount.transform.position;
 		Vector3 toPos = UIManager.Instance.texasGamePanel.txtPotAmount.transform.position;
-		GameObject chipsObj = Instantiate (txtBetAmount.transform.parent.gameObject) as GameObject;
+		GameObject chipsObj = Instantiate (txtBetAmount.transform.parent.gameObject);
 		// The clone's label is set before BetAmount is cleared, because clearing it also hides the
 		// source chip.
 		chipsObj.GetComponentInChildren<Text> (true).text = MyExtension.ConvertToCommaSeparatedValue (BetAmount);

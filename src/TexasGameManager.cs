@@ -458,7 +458,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     {
         Log("subscribe room repsponse  : " + packet.ToString());
 
-        UnityEngine.Debug.Log("subscribe room repsponse  : " + packet.ToString());
+        Debug.Log("subscribe room repsponse  : " + packet.ToString());
 
         // Late acks can arrive after the panel was closed. Every handler with this guard ignores
         // events while the panel is inactive.
@@ -1122,11 +1122,6 @@ public class TexasGameManager : Singleton<TexasGameManager>
         {
             return;
         }
-
-        if (!gameObject.activeSelf)
-        {
-            return;
-        }
     }
 
     /// <summary>
@@ -1234,7 +1229,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             GameObject cardObj = Instantiate(cardPrefab);
             cardObj.transform.SetParent(instantiatedObjectsParent, false);
 
-            Singleton<Utility>.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
+            Utility.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
                 tableCardsList[cardIndex].transform.position, 5.0f, () =>
                 {
                     tableCardsList[cardIndex].gameObject.SetActive(true);
@@ -1248,7 +1243,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
         GameObject cardObj = Instantiate(cardPrefab);
         cardObj.transform.SetParent(instantiatedObjectsParent, false);
 
-        Singleton<Utility>.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
+        Utility.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
             tableCardsList[3].transform.position, 5.0f, () =>
             {
                 tableCardsList[3].gameObject.SetActive(true);
@@ -1261,7 +1256,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
         GameObject cardObj = Instantiate(cardPrefab);
         cardObj.transform.SetParent(instantiatedObjectsParent, false);
 
-        Singleton<Utility>.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
+        Utility.Instance.DistributeCard(cardObj.transform, cardGeneratePosition.position,
             tableCardsList[4].transform.position, 5.0f, () =>
             {
                 tableCardsList[4].gameObject.SetActive(true);
@@ -2077,7 +2072,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 // pulse plays when a player who already has chips in front adds more.
                 if (player.BetAmount > 0 && player.BetAmount < player.BetAmount + action.action.betAmount)
                 {
-                    Image betBgImg = Instantiate(imgBetBgPrefab).GetComponent<Image>();
+                    Image betBgImg = Instantiate(imgBetBgPrefab);
                     betBgImg.CrossFadeAlpha(0.75f, 0, true);
                     betBgImg.transform.SetParent(instantiatedObjectsParent, false);
                     betBgImg.GetComponentInChildren<Text>().text = string.Empty;
@@ -2089,7 +2084,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 else if (action.action.action == PokerPlayerAction.Check
                          || (action.action.action == PokerPlayerAction.Call && action.action.betAmount == 0))
                 {
-                    Image lastActionImg = Instantiate(imgLastActionPrefab).GetComponent<Image>();
+                    Image lastActionImg = Instantiate(imgLastActionPrefab);
                     lastActionImg.transform.SetParent(instantiatedObjectsParent, false);
                     lastActionImg.transform.position = player.transform.position;
                     Destroy(lastActionImg.gameObject, 2.0f);
@@ -2103,7 +2098,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 else if (action.action.action == PokerPlayerAction.Bet
                          && player.BetAmount < player.BetAmount + action.action.betAmount)
                 {
-                    Image lastActionImg = Instantiate(imgLastActionPrefab).GetComponent<Image>();
+                    Image lastActionImg = Instantiate(imgLastActionPrefab);
                     lastActionImg.transform.SetParent(instantiatedObjectsParent, false);
                     lastActionImg.transform.position = player.transform.position;
                     Destroy(lastActionImg.gameObject, 2.0f);
@@ -2439,7 +2434,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 // showdown. A win by folds shows only the amount.
                 if (GetActivePlayersCount() > 1)
                 {
-                    winnerPlayer.txtWinnerHandRank.text = Singleton<Utility>.Instance.GetHandRank(wnrObj.hand.message);
+                    winnerPlayer.txtWinnerHandRank.text = Utility.Instance.GetHandRank(wnrObj.hand.message);
                     winnerPlayer.HighlightWinner();
 
                     winnerPlayer.HighlightWinningCards(wnrObj.hand);

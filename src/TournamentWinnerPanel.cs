@@ -34,7 +34,7 @@ public class TournamentWinnerPanel : MonoBehaviour
         int rankCounter = 1;
         (tournamentWinners.winner).ForEach((obj) =>
         {
-            TournamentWinnerObj item = Instantiate(tournamentWinnerPrefab).GetComponent<TournamentWinnerObj>();
+            TournamentWinnerObj item = Instantiate(tournamentWinnerPrefab);
             item.transform.SetParent(contentParent, false);
             item.Open();
             item.txtName.text = obj.playerName;

@@ -178,7 +178,7 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
         }
     }
 
-    private void StakeResponseRecieved(BestHTTP.SocketIO.Socket socket, BestHTTP.SocketIO.Packet packet, params object[] args)
+    private void StakeResponseRecieved(Socket socket, Packet packet, params object[] args)
     {
         Debug.Log(packet.ToString());
 
