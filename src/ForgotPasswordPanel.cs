@@ -96,13 +96,11 @@ public class ForgotPasswordPanel : MonoBehaviour
 
     private bool IsEmailValid()
     {
-        string _emailAddress = inputFieldEmail.text.Trim();
+        string email = inputFieldEmail.text.Trim();
 
-        if (_emailAddress.Contains("@") && _emailAddress.Contains("."))
+        if (email.Contains("@") && email.Contains("."))
         {
-            int intAtLoc = _emailAddress.IndexOf("@");
-            int intDotLoc = _emailAddress.IndexOf(".");
-            if (Mathf.Abs(intAtLoc - intDotLoc) == 1)
+            if (Mathf.Abs(email.IndexOf("@") - email.IndexOf(".")) == 1)
             {
                 return false;
             }
@@ -113,7 +111,7 @@ public class ForgotPasswordPanel : MonoBehaviour
         }
 
         System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
-        System.Text.RegularExpressions.Match match = regex.Match(_emailAddress);
+        System.Text.RegularExpressions.Match match = regex.Match(email);
         if (!match.Success)
         {
             return false;

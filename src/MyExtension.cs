@@ -52,8 +52,7 @@ using UnityEngine.UI;
         /// </summary>
         public static string ConvertToCommaSeparatedValue(this long value)
         {
-            string pointsInK = value.ToString("#,##0");
-            return pointsInK;
+            return value.ToString("#,##0");
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ public class NetworkManager : Singleton<NetworkManager>
 
     public static void FirePlayerConnectedToNetwork()
     {
-        bool eventValue = true;
         if (onPlayerConnectedToNetwork != null)
-            onPlayerConnectedToNetwork(eventValue);
+            onPlayerConnectedToNetwork(true);
     }
 }

@@ -182,9 +182,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         yield return www;
         // An empty URL after the request is passed on as null, so the response handler falls back
         // to the default picture.
-        bool isStringEmpty = www.url.Equals(string.Empty);
-
-        if (isStringEmpty)
+        if (www.url.Equals(string.Empty))
         {
             GetProfileImageResponseReceived(null);
         }

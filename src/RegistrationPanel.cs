@@ -90,7 +90,6 @@ public class RegistrationPanel : Singleton<RegistrationPanel>
         string password = inputFieldPassword.text;
         string confirmPassword = inputFieldConfirmPassword.text;
         string mobile = inputFieldMobile.text;
-        int genderIndex = ddGender.value;
 
         SoundManager.Instance.PlayButtonSound();
         // A message of an earlier tap is not cleared early by its RemoveMessage.
@@ -214,8 +213,6 @@ public class RegistrationPanel : Singleton<RegistrationPanel>
 
     private string GetGender()
     {
-        string gender = string.Empty;
-
         switch (ddGender.value)
         {
             case 0:

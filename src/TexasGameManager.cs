@@ -944,8 +944,6 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         JSON_Object innerJsonObject = jsonObject.getJSONObject("message");
 
-        string playerId = jsonObject.getString("playerId");
-
         if (innerJsonObject.has("message"))
         {
             try

@@ -63,9 +63,8 @@ public class UpdateProfilePanel : Singleton<UpdateProfilePanel>
         {
             isProfileImageChanged = true;
 
-            Texture2D ttt = UIManager.Instance.ttt;
-            Sprite sprite2 = Sprite.Create(ttt, new Rect(0, 0, ttt.width, ttt.height), Vector2.zero);
-            imgPlayerProfile.sprite = sprite2;
+            Texture2D texture = UIManager.Instance.ttt;
+            imgPlayerProfile.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
         else if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
@@ -97,7 +96,6 @@ public class UpdateProfilePanel : Singleton<UpdateProfilePanel>
         string email = inputFieldEmail.text;
         string username = inputFieldUsername.text;
         string mobile = inputFieldMobile.text;
-        int gender = ddGender.value;
 
         SoundManager.Instance.PlayButtonSound();
 
@@ -276,7 +274,6 @@ public class UpdateProfilePanel : Singleton<UpdateProfilePanel>
 
     string GetGender()
     {
-        string gender = string.Empty;
         // Inverse of the index mapping in SetInputFieldsAsProfile; any other index gives an empty
         // string.
         switch (ddGender.value)
