@@ -105,8 +105,8 @@ public class BetPanel : Singleton<BetPanel>
 		// more than the buy-in. Example: blind 10, min 20, max 500 gives min(40, 500) + 20 = 60.
 		if ( UIManager.Instance.texasGamePanel.IsLimitGame)
 		{
-			double c = UIManager.Instance.lobbyPanel.selectedBlindAmount * 4;
-			maxAmount = c > maxAmount ? maxAmount : c;
+			double raiseCap = UIManager.Instance.lobbyPanel.selectedBlindAmount * 4;
+			maxAmount = raiseCap > maxAmount ? maxAmount : raiseCap;
 			maxAmount += minAmount;
 
 			PokerPlayer player = UIManager.Instance.texasGamePanel.GetOwnPlayer();
@@ -127,20 +127,20 @@ public class BetPanel : Singleton<BetPanel>
 		// The slider starts one blind above the call amount, capped at the maximum. The four
 		// labels mark that start, then a quarter, half and three quarters of the maximum. With max
 		// 60 and blind 10 they read 30, 15, 30, 45.
-		double val1 = minAmount + UIManager.Instance.lobbyPanel.selectedBlindAmount;
-		val1 = val1 <= maxAmount ? val1 : maxAmount;
+		double sliderStart = minAmount + UIManager.Instance.lobbyPanel.selectedBlindAmount;
+		sliderStart = sliderStart <= maxAmount ? sliderStart : maxAmount;
 
-		double val2 = maxAmount / 2;
+		double halfMax = maxAmount / 2;
 		
-		txtSlider1.text = MyExtension.ConvertToCommaSeparatedValue(val1);
-		txtSlider2.text = MyExtension.ConvertToCommaSeparatedValue(val2 / 2);
-		txtSlider3.text = MyExtension.ConvertToCommaSeparatedValue(val2);
-		txtSlider4.text = MyExtension.ConvertToCommaSeparatedValue((maxAmount + val2) / 2);
+		txtSlider1.text = MyExtension.ConvertToCommaSeparatedValue(sliderStart);
+		txtSlider2.text = MyExtension.ConvertToCommaSeparatedValue(halfMax / 2);
+		txtSlider3.text = MyExtension.ConvertToCommaSeparatedValue(halfMax);
+		txtSlider4.text = MyExtension.ConvertToCommaSeparatedValue((maxAmount + halfMax) / 2);
 
-		sliderRaise.minValue = (float)val1;
+		sliderRaise.minValue = (float)sliderStart;
 		sliderRaise.maxValue = (float)maxAmount;
 
-		sliderRaise.value = (float)val1;
+		sliderRaise.value = (float)sliderStart;
 
 		// When the start equals the maximum there is nothing to choose, so the slider and Call are
 		// hidden and Raise becomes ALLIN.

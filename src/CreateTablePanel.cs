@@ -109,19 +109,19 @@ public class CreateTablePanel : Singleton<CreateTablePanel>
         ddStake.ClearOptions();
         ddBuyin.ClearOptions();
 
-        List<Dropdown.OptionData> list = new List<Dropdown.OptionData>();
+        List<Dropdown.OptionData> speedOptions = new List<Dropdown.OptionData>();
         // The option order must match GetSelectedGameSpeed, where index 0 means Regular.
-        list.Add(new Dropdown.OptionData() { text = GameSpeed.Regular.ToString() });
-        list.Add(new Dropdown.OptionData() { text = GameSpeed.Fast.ToString() });
-        ddSpeed.AddOptions(list);
+        speedOptions.Add(new Dropdown.OptionData() { text = GameSpeed.Regular.ToString() });
+        speedOptions.Add(new Dropdown.OptionData() { text = GameSpeed.Fast.ToString() });
+        ddSpeed.AddOptions(speedOptions);
 
-        List<Dropdown.OptionData> list1 = new List<Dropdown.OptionData>();
-        foreach (long value in stakesList)
+        List<Dropdown.OptionData> stakeOptions = new List<Dropdown.OptionData>();
+        foreach (long stake in stakesList)
         {
             // Each option reads as small blind/big blind, where the big blind is twice the stake.
-            list1.Add(new Dropdown.OptionData() { text = value.ConvertToCommaSeparatedValue() + "/" + (value * 2).ConvertToCommaSeparatedValue() });
+            stakeOptions.Add(new Dropdown.OptionData() { text = stake.ConvertToCommaSeparatedValue() + "/" + (stake * 2).ConvertToCommaSeparatedValue() });
         }
-        ddStake.AddOptions(list1);
+        ddStake.AddOptions(stakeOptions);
 
         // The buy-in label is filled for the default stake, because AddOptions does not raise the
         // change event.

@@ -57,7 +57,7 @@ public class ImagePickerManager : MonoBehaviour
         };
     }
 
-    private void SetTextureOnMaterial(Texture2D texture)
+    private void OnImageLoaded(Texture2D texture)
     {
         Debug.Log(name + " loaded " + texture.name);
         UIManager.Instance.updateProfilePanel.OnImagePickerImagePicked(texture);
@@ -75,6 +75,6 @@ public class ImagePickerManager : MonoBehaviour
         {
             Debug.LogError("Failed to load texture url:" + url);
         }
-        SetTextureOnMaterial(texture);
+        OnImageLoaded(texture);
     }
 }

@@ -211,29 +211,29 @@ public class LobbyPanel : Singleton<LobbyPanel>
         {
             for (int i = 0; i < result.result.Count; i++)
             {
-                TableRowObject newTableObj = GetTableObjIfAlreadyCreated(result.result[i].roomId);
+                TableRowObject tableRow = GetTableObjIfAlreadyCreated(result.result[i].roomId);
 
-                if ( newTableObj != null )
+                if ( tableRow != null )
                 {
-                    newTableObj.GetTableInfo();
+                    tableRow.GetTableInfo();
 
                 }
                 else
                 {
-                    newTableObj = Instantiate(tableRowPrefab);
-                    newTableObj.tableId = result.result[i].roomId;
-                    newTableObj.txtId.text = result.result[i].tableNumber;
-                    newTableObj.txtName.text = result.result[i].roomName;
-                    newTableObj.transform.SetParent(tableRawContentParent, false);
-                    newTableObj.gameObject.SetActive(true);
+                    tableRow = Instantiate(tableRowPrefab);
+                    tableRow.tableId = result.result[i].roomId;
+                    tableRow.txtId.text = result.result[i].tableNumber;
+                    tableRow.txtName.text = result.result[i].roomName;
+                    tableRow.transform.SetParent(tableRawContentParent, false);
+                    tableRow.gameObject.SetActive(true);
 
-                    newTableObj.GetTableInfo();
+                    tableRow.GetTableInfo();
 
                     // This stripe uses the room's index in the reply.
                     // OnHideTableToggleValueChanged below restripes by visible position.
-                    newTableObj.imgBG.sprite = (i % 2 == 0) ? spOddRow : spEvenRow;
+                    tableRow.imgBG.sprite = (i % 2 == 0) ? spOddRow : spEvenRow;
 
-                    tableObjectList.Add(newTableObj);
+                    tableObjectList.Add(tableRow);
                 }
             }
         }
@@ -621,14 +621,14 @@ public class LobbyPanel : Singleton<LobbyPanel>
 
         // The values are written through the UIManager's lobby panel reference, not through this,
         // so the game panel reads them from the instance UIManager holds.
-        LobbyPanel lp = UIManager.Instance.lobbyPanel;
-        lp.selectedBlindAmount = smallBlind;
+        LobbyPanel lobbyPanel = UIManager.Instance.lobbyPanel;
+        lobbyPanel.selectedBlindAmount = smallBlind;
         Constants.Poker.TipAmount = (long)smallBlind;
-        lp.selectedMinBuyinAmount = minBuyinAmount;
-        lp.selectedMaxBuyinAmount = maxBuyinAmount;
-        lp.selectedLimitGameType = limitType;
-        lp.totalSeat = seat;
-        lp.gameType = selectedGameType;
+        lobbyPanel.selectedMinBuyinAmount = minBuyinAmount;
+        lobbyPanel.selectedMaxBuyinAmount = maxBuyinAmount;
+        lobbyPanel.selectedLimitGameType = limitType;
+        lobbyPanel.totalSeat = seat;
+        lobbyPanel.gameType = selectedGameType;
 
         // Chips are deducted locally as soon as the table panel opens, before any server reply.
         // OnUpdateChips later redraws the balance from the same PlayerInfo.chips value.
@@ -647,9 +647,9 @@ public class LobbyPanel : Singleton<LobbyPanel>
     /// </summary>
     public void OnStakeDropdownValueChanged()
     {
-        var stackId = dropdownStake.value;
-        txtMinBuyinAmount.text = "(" + MyExtension.ConvertToCommaSeparatedValue(stakes.statcks[stackId].minStack * 10.0) + ")";
-        txtMaxBuyinAmount.text = "(" + MyExtension.ConvertToCommaSeparatedValue(stakes.statcks[stackId].minStack * 100.0) + ")";
+        var stakeIndex = dropdownStake.value;
+        txtMinBuyinAmount.text = "(" + MyExtension.ConvertToCommaSeparatedValue(stakes.statcks[stakeIndex].minStack * 10.0) + ")";
+        txtMaxBuyinAmount.text = "(" + MyExtension.ConvertToCommaSeparatedValue(stakes.statcks[stakeIndex].minStack * 100.0) + ")";
     }
     #endregion
 
@@ -691,7 +691,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
     /// </summary>
     void HideFullTable()
     {
-        int TableCount = 0;
+        int visibleRowCount = 0;
         foreach (TableRowObject tblObj in tableObjectList)
         {
             if (tblObj.tableProperties.joinedPlayer != null && tblObj.tableProperties.joinedPlayer.Count == tblObj.tableProperties.maxPlayers)
@@ -700,7 +700,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
             }
             else
             {
-                if (TableCount++ % 2 == 0)
+                if (visibleRowCount++ % 2 == 0)
                 {
                     tblObj.imgBG.sprite = spOddRow;
 
@@ -720,7 +720,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
     /// </summary>
     void HideEmptyTable()
     {
-        int TableCount = 0;
+        int visibleRowCount = 0;
         foreach (TableRowObject tblObj in tableObjectList)
         {
             if (tblObj.tableProperties.joinedPlayer == null || tblObj.tableProperties.joinedPlayer.Count == 0)
@@ -729,7 +729,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
             }
             else
             {
-                if (TableCount++ % 2 == 0)
+                if (visibleRowCount++ % 2 == 0)
                 {
                     tblObj.imgBG.sprite = spOddRow;
                 }
@@ -749,10 +749,10 @@ public class LobbyPanel : Singleton<LobbyPanel>
     /// </summary>
     void ShowAllTables()
     {
-        int TableCount = 0;
+        int visibleRowCount = 0;
         foreach (TableRowObject tblObj in tableObjectList)
         {
-            if (TableCount++ % 2 == 0)
+            if (visibleRowCount++ % 2 == 0)
             {
                 tblObj.imgBG.sprite = spOddRow;
 
@@ -839,14 +839,14 @@ public class LobbyPanel : Singleton<LobbyPanel>
     {
         dropdownStake.ClearOptions();
 
-        var stackList = new List<Dropdown.OptionData>();
+        var stakeOptions = new List<Dropdown.OptionData>();
         
         foreach (var item in stakes.statcks)
         {
-            stackList.Add(new Dropdown.OptionData { text = item.minStack + "/" + item.maxStack});
+            stakeOptions.Add(new Dropdown.OptionData { text = item.minStack + "/" + item.maxStack});
         }
 
-        dropdownStake.options = stackList;
+        dropdownStake.options = stakeOptions;
         
         if (stakes.statcks.Count > 0)
         {

@@ -6,16 +6,16 @@ using UnityEngine;
 /// </summary>
 public class PartialClass : Singleton<PartialClass>
 {
-    private int aaa;
+    private int responseCount;
 
     public void SendRequest1()
     {
-        List<int> nos = new List<int>()
+        List<int> numbers = new List<int>()
         {
             0,1,2,3,4,5,6,7,8,9
         };
 
-        nos.ForEach(item =>
+        numbers.ForEach(item =>
         {
             Debug.Log(item);
         });
@@ -23,6 +23,6 @@ public class PartialClass : Singleton<PartialClass>
 
     public void Response1()
     {
-        aaa++;
+        responseCount++;
     }
 }

@@ -485,14 +485,14 @@ public class PokerPlayer : Singleton<PokerPlayer>
         {
             LogError(www.url);
         }
-        var texture = UIManager.Instance.spDefaultProfileImage;
+        var sprite = UIManager.Instance.spDefaultProfileImage;
         if (www != null && www.texture != null)
         {
             // The sprite covers the whole texture, with its pivot at the bottom-left corner.
-            texture = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), Vector2.zero);
+            sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), Vector2.zero);
         }
 
-		imgProfile.sprite = texture;
+		imgProfile.sprite = sprite;
 	}
 
 	#endregion
@@ -513,9 +513,9 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		// down read index 2.
 		string jsonData = jsonArray.getString(1);
 		JSON_Object jsonObject = new JSON_Object(jsonData);
-		string _id = jsonObject.getString("playerId");
+		string senderId = jsonObject.getString("playerId");
 		JSON_Object chatObject = jsonObject.getJSONObject("message");
-		if(_id.Equals(playerId))
+		if(senderId.Equals(playerId))
 		{
             if(chatObject.has("message"))
             {
@@ -668,10 +668,9 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		Log ("---------- Next Turn Player---------- " + packet.ToString ());
 		JSONArray jsonArray = new JSONArray(packet.ToString());
 		JSON_Object jsonObject = new JSON_Object(jsonArray.getString(2));
-		// This local variable hides the field, so the field is read through this.playerId.
-		string playerId = jsonObject.getString("nextTurnPlayerId");
+		string nextTurnPlayerId = jsonObject.getString("nextTurnPlayerId");
 
-		if (playerId.Equals (this.playerId))
+		if (nextTurnPlayerId.Equals (this.playerId))
 		{
 			DisplayTurnTimerAnimation ();
 		}
@@ -830,10 +829,10 @@ public class PokerPlayer : Singleton<PokerPlayer>
 		string jsonData = jsonArray.getString(1);
         Debug.Log(jsonData);
 		JSON_Object jsonObject = new JSON_Object(jsonData);
-		string _id = jsonObject.getString("playerId");
+		string senderId = jsonObject.getString("playerId");
 		long amount = jsonObject.getLong("chips");
 
-        if (_id.Equals(playerId) && this.gameObject.activeSelf)
+        if (senderId.Equals(playerId) && this.gameObject.activeSelf)
         {
             // The tip is a clone of the pot chip display, so it looks like the pot amount.
             GameObject tipObject = Instantiate(UIManager.Instance.texasGamePanel.txtPotAmount.transform.parent.gameObject);
@@ -845,12 +844,12 @@ public class PokerPlayer : Singleton<PokerPlayer>
             // The two-second destroy matches the two-second iTween move and the dealer message
             // time, so the clone disappears when it arrives.
             Destroy(tipObject, 2f);
-            Hashtable _hashTable = new Hashtable();
-            _hashTable.Add("position", UIManager.Instance.texasGamePanel.txtDealerMessage.transform.parent.parent.position);
-            _hashTable.Add("time", 2f);
+            Hashtable moveArgs = new Hashtable();
+            moveArgs.Add("position", UIManager.Instance.texasGamePanel.txtDealerMessage.transform.parent.parent.position);
+            moveArgs.Add("time", 2f);
             UIManager.Instance.texasGamePanel.DisplayDealerTipMessage(2f);
 
-            iTween.MoveTo(tipObject, _hashTable);
+            iTween.MoveTo(tipObject, moveArgs);
         }
 	}
 

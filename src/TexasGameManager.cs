@@ -2260,7 +2260,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         int totalCardsToDistribute = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? 2 : 4;
 
-        for (int totalCards = 0; totalCards < totalCardsToDistribute; totalCards++)
+        for (int cardIndex = 0; cardIndex < totalCardsToDistribute; cardIndex++)
         {
             for (int i = 0; i < listOfPlayers.Count; i++)
             {
@@ -2277,17 +2277,17 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
                     if (listOfPlayers[i].playerId.Equals(PokerAPIManager.Instance.playerId))
                     {
-                        if (totalCards == 0)
+                        if (cardIndex == 0)
                         {
                             toPos = listOfPlayers[i].ownPlayerCard1.transform.position;
                             toAngle = listOfPlayers[i].ownPlayerCard1.transform.eulerAngles;
                         }
-                        else if (totalCards == 1)
+                        else if (cardIndex == 1)
                         {
                             toPos = listOfPlayers[i].ownPlayerCard2.transform.position;
                             toAngle = listOfPlayers[i].ownPlayerCard2.transform.eulerAngles;
                         }
-                        else if (totalCards == 2)
+                        else if (cardIndex == 2)
                         {
                             toPos = listOfPlayers[i].ownPlayerCard3.transform.position;
                             toAngle = listOfPlayers[i].ownPlayerCard3.transform.eulerAngles;
@@ -2303,17 +2303,17 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     }
                     else
                     {
-                        if (totalCards == 0)
+                        if (cardIndex == 0)
                         {
                             toPos = listOfPlayers[i].otherPlayerCard1.transform.position;
                             toAngle = listOfPlayers[i].otherPlayerCard1.transform.eulerAngles;
                         }
-                        else if (totalCards == 1)
+                        else if (cardIndex == 1)
                         {
                             toPos = listOfPlayers[i].otherPlayerCard2.transform.position;
                             toAngle = listOfPlayers[i].otherPlayerCard2.transform.eulerAngles;
                         }
-                        else if (totalCards == 2)
+                        else if (cardIndex == 2)
                         {
                             toPos = listOfPlayers[i].otherPlayerCard3.transform.position;
                             toAngle = listOfPlayers[i].otherPlayerCard3.transform.eulerAngles;
@@ -2330,7 +2330,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     card.transform.localPosition = fromPos;
                     StartCoroutine(MoveDistributedCard(listOfPlayers[i], card, fromPos, toPos, fromAngle, toAngle,
                         fromScale,
-                        toScale, totalCards));
+                        toScale, cardIndex));
 
                     yield return new WaitForSeconds(0.1f);
                 }
@@ -2340,11 +2340,11 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
     /// <summary>
     /// Flies one hole card in about 1/3 s (t grows by 3 per second), then reveals the real slot.
-    /// Only the local player's slot shows a face, read from playerInfo.cards[totalCards], so that
-    /// array needs at least totalCards + 1 entries.
+    /// Only the local player's slot shows a face, read from playerInfo.cards[cardIndex], so that
+    /// array needs at least cardIndex + 1 entries.
     /// </summary>
     private IEnumerator MoveDistributedCard(PokerPlayer plr, GameObject card, Vector3 fromPos, Vector3 toPos,
-        Vector3 fromAngle, Vector3 toAngle, Vector3 fromScale, Vector3 toScale, int totalCards)
+        Vector3 fromAngle, Vector3 toAngle, Vector3 fromScale, Vector3 toScale, int cardIndex)
     {
         SoundManager.Instance.PlayCardSound();
 
@@ -2362,48 +2362,48 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         Destroy(card);
 
-        if (totalCards == 0)
+        if (cardIndex == 0)
         {
             if (plr.playerId.Equals(PokerAPIManager.Instance.playerId))
             {
                 plr.ownPlayerCard1.gameObject.SetActive(true);
-                plr.ownPlayerCard1.PlayAnimation(plr.playerInfo.cards[totalCards]);
+                plr.ownPlayerCard1.PlayAnimation(plr.playerInfo.cards[cardIndex]);
             }
             else
             {
                 plr.otherPlayerCard1.gameObject.SetActive(true);
             }
         }
-        else if (totalCards == 1)
+        else if (cardIndex == 1)
         {
             if (plr.playerId.Equals(PokerAPIManager.Instance.playerId))
             {
                 plr.ownPlayerCard2.gameObject.SetActive(true);
-                plr.ownPlayerCard2.PlayAnimation(plr.playerInfo.cards[totalCards]);
+                plr.ownPlayerCard2.PlayAnimation(plr.playerInfo.cards[cardIndex]);
             }
             else
             {
                 plr.otherPlayerCard2.gameObject.SetActive(true);
             }
         }
-        else if (totalCards == 2)
+        else if (cardIndex == 2)
         {
             if (plr.playerId.Equals(PokerAPIManager.Instance.playerId))
             {
                 plr.ownPlayerCard3.gameObject.SetActive(true);
-                plr.ownPlayerCard3.PlayAnimation(plr.playerInfo.cards[totalCards]);
+                plr.ownPlayerCard3.PlayAnimation(plr.playerInfo.cards[cardIndex]);
             }
             else
             {
                 plr.otherPlayerCard3.gameObject.SetActive(true);
             }
         }
-        else if (totalCards == 3)
+        else if (cardIndex == 3)
         {
             if (plr.playerId.Equals(PokerAPIManager.Instance.playerId))
             {
                 plr.ownPlayerCard4.gameObject.SetActive(true);
-                plr.ownPlayerCard4.PlayAnimation(plr.playerInfo.cards[totalCards]);
+                plr.ownPlayerCard4.PlayAnimation(plr.playerInfo.cards[cardIndex]);
             }
             else
             {
@@ -2529,31 +2529,31 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     // The side-pot total is read back from its label: commas are stripped and the
                     // payout and rack are subtracted. For example, "1,500" - 1,000 - 50 = 450
                     // stays visible, and the badge hides once the total reaches 0.
-                    string amount = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
+                    string sidePotText = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
                         .text;
-                    long tempAmt = long.Parse(amount.Replace(",", string.Empty));
-                    tempAmt -= wnrObj.amount;
-                    tempAmt -= wnrObj.rackAmount;
+                    long sidePotAmount = long.Parse(sidePotText.Replace(",", string.Empty));
+                    sidePotAmount -= wnrObj.amount;
+                    sidePotAmount -= wnrObj.rackAmount;
                     sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
-                        tempAmt.ConvertToCommaSeparatedValue();
+                        sidePotAmount.ConvertToCommaSeparatedValue();
 
                     playersList[wnrObj.winnerSeatIndex].BuyInAmount += wnrObj.amount;
 
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(tempAmt > 0);
+                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
                 }
                 else
                 {
-                    string amount = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
+                    string sidePotText = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
                         .text;
-                    long tempAmt = long.Parse(amount.Replace(",", string.Empty));
-                    tempAmt -= wnrObj.amount;
-                    tempAmt -= wnrObj.rackAmount;
+                    long sidePotAmount = long.Parse(sidePotText.Replace(",", string.Empty));
+                    sidePotAmount -= wnrObj.amount;
+                    sidePotAmount -= wnrObj.rackAmount;
                     sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
-                        tempAmt.ConvertToCommaSeparatedValue();
+                        sidePotAmount.ConvertToCommaSeparatedValue();
 
                     OMAPlayersList[wnrObj.winnerSeatIndex].BuyInAmount += wnrObj.amount;
 
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(tempAmt > 0);
+                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
                 }
 
                 float t = 0;

@@ -225,20 +225,20 @@ public class UpdateProfilePanel : Singleton<UpdateProfilePanel>
         inputFieldMobile.text = Constants.Player.PlayerInfo.mobile;
 
         // An empty or unrecognised stored gender shows as index 0, "Male".
-        int value = 0;
+        int genderIndex = 0;
         if (Constants.Player.PlayerInfo.gender.Equals("Male"))
         {
-            value = 0;
+            genderIndex = 0;
         }
         else if (Constants.Player.PlayerInfo.gender.Equals("Female"))
         {
-            value = 1;
+            genderIndex = 1;
         }
         else if (Constants.Player.PlayerInfo.gender.Equals("Other"))
         {
-            value = 2;
+            genderIndex = 2;
         }
-        ddGender.value = value;
+        ddGender.value = genderIndex;
 
         txtMessage.text = string.Empty;
 

@@ -66,11 +66,11 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
 
         // Option index matches the index in stakes.statcks; OnSubmitButtonTap and GetSelectedBuyin
         // depend on that order.
-        foreach (StakeResponse.Stk tempStake in stakes.statcks)
+        foreach (StakeResponse.Stk stake in stakes.statcks)
         {
             Dropdown.OptionData optionData = new Dropdown.OptionData()
             {
-                text = string.Format("{0}/{1}", tempStake.minStack, tempStake.maxStack)
+                text = string.Format("{0}/{1}", stake.minStack, stake.maxStack)
             };
             options.Add(optionData);
         }
