@@ -43,7 +43,7 @@ public class TurnBet
 [Serializable]
 public class PokerPlayerCards
 {
-    public List<PC> players;
+    public List<PlayerCards> players;
 
     public string smallBlindPlayerId;
     public string bigBlindPlayerId;
@@ -52,11 +52,11 @@ public class PokerPlayerCards
     public long bigBlindChips;
 
     /// <summary>
-    /// PC and the other nested types need [Serializable] too, or JsonUtility leaves the lists that
+    /// PlayerCards and the other nested types need [Serializable] too, or JsonUtility leaves the lists that
     /// hold them empty.
     /// </summary>
     [Serializable]
-    public class PC
+    public class PlayerCards
     {
         public string playerId;
         public List<string> cards;
@@ -68,10 +68,10 @@ public class PokerPlayerCards
 public class PokerTableCards
 {
 
-    public TC tableCards;
+    public TableCards tableCards;
 
     [Serializable]
-    public class TC
+    public class TableCards
     {
         public List<string> cards;
     }
@@ -80,11 +80,11 @@ public class PokerTableCards
 [Serializable]
 public class PlayerAction
 {
-    public PA action;
+    public ActionData action;
     public long playerBuyIn;
 
     [Serializable]
-    public class PA
+    public class ActionData
     {
         public string roomId;
         public string playerId;
@@ -104,10 +104,10 @@ public class RoundComplete
     public List<string> cards;
     public long potAmount;
     public long mainPot;
-    public List<SPR> sidePot;
+    public List<SidePot> sidePot;
 
     [Serializable]
-    public class SPR
+    public class SidePot
     {
         public int sidePotPlayerSeatIndex;
         public long sidePotAmount;
@@ -117,10 +117,10 @@ public class RoundComplete
 [Serializable]
 public class PokerGameWinner
 {
-    public List<Wnr> winners;
+    public List<Winner> winners;
 
     [Serializable]
-    public class Wnr
+    public class Winner
     {
         public string playerId;
         public string playerName;
@@ -147,19 +147,19 @@ public class PokerHandStrength
 [Serializable]
 public class PokerGameHistory
 {
-    public GA gameHistory;
+    public GameHistory gameHistory;
     public int turnTime;
     public string roomId;
     public string tableNumber;
     public string nextTurnPlayerId;
 
     [Serializable]
-    public class GA
+    public class GameHistory
     {
         /// <summary>
-        /// Reuses PlayerAction.PA, so a field added there also shapes how history entries parse.
+        /// Reuses PlayerAction.ActionData, so a field added there also shapes how history entries parse.
         /// </summary>
-        public List<PlayerAction.PA> history;
+        public List<PlayerAction.ActionData> history;
         public string currentRound;
         public List<string> cards;
         public long potAmount;
@@ -199,10 +199,10 @@ public class StakeResponse
     /// The field name must stay spelled as the server key, because renaming it stops JsonUtility
     /// from filling it.
     /// </summary>
-    public List<Stk> statcks;
+    public List<Stake> statcks;
 
     [Serializable]
-    public class Stk
+    public class Stake
     {
         public double minStack;
         public double maxStack;

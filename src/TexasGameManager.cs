@@ -730,7 +730,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         string json = jsonArray.getString(2);
 
-        PokerGameWinner.Wnr earnedPoint = JsonUtility.FromJson<PokerGameWinner.Wnr>(json);
+        PokerGameWinner.Winner earnedPoint = JsonUtility.FromJson<PokerGameWinner.Winner>(json);
 
         StartCoroutine(DisplayRevertPointAnimation(earnedPoint));
     }
@@ -2018,7 +2018,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// or all-in status is applied from any round, so a player who folded on the flop stays folded
     /// on the turn.
     /// </summary>
-    private void SetGameHistoryPlayerAction(PlayerAction.PA action)
+    private void SetGameHistoryPlayerAction(PlayerAction.ActionData action)
     {
         PokerPlayer player = GetPlayerById(action.playerId);
 
@@ -2421,7 +2421,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     private IEnumerator DisplayWinningAnimation(PokerGameWinner winner)
     {
         yield return new WaitForSeconds(0.25f);
-        foreach (PokerGameWinner.Wnr wnrObj in winner.winners)
+        foreach (PokerGameWinner.Winner wnrObj in winner.winners)
         {
             Log(wnrObj.playerName + " has won the game with " + wnrObj.hand.message + " rank");
 
@@ -2612,7 +2612,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Flies the returned amount from the pot to the player's stack. It is added to the stack only
     /// after the flight ends.
     /// </summary>
-    private IEnumerator DisplayRevertPointAnimation(PokerGameWinner.Wnr wnr)
+    private IEnumerator DisplayRevertPointAnimation(PokerGameWinner.Winner wnr)
     {
         GameObject potChipsObj = Instantiate(txtRevertPoint.transform.parent.gameObject);
         potChipsObj.SetActive(true);
@@ -2704,7 +2704,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     private IEnumerator DisplaySidePotAmount(RoundComplete round)
     {
         yield return new WaitForSeconds(0.5f);
-        foreach (RoundComplete.SPR obj in round.sidePot)
+        foreach (RoundComplete.SidePot obj in round.sidePot)
         {
             sidePotImageList[obj.sidePotPlayerSeatIndex].GetComponentInChildren<Text>(true).text =
                 obj.sidePotAmount.ConvertToCommaSeparatedValue();

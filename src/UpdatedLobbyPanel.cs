@@ -66,7 +66,7 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
 
         // Option index matches the index in stakes.statcks; OnSubmitButtonTap and GetSelectedBuyin
         // depend on that order.
-        foreach (StakeResponse.Stk stake in stakes.statcks)
+        foreach (StakeResponse.Stake stake in stakes.statcks)
         {
             Dropdown.OptionData optionData = new Dropdown.OptionData()
             {
