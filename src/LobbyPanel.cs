@@ -148,7 +148,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
         //Send Socket for stakes
         UIManager.Instance.DisplayLoader("Please wait..");
 
-        PokerAPIManager.Instance.GetStakes(StakeResponseRecieved);
+        PokerAPIManager.Instance.GetStakes(StakeResponseReceived);
 
         OnTournamentToggleValueChanged();
 
@@ -244,7 +244,7 @@ public class LobbyPanel : Singleton<LobbyPanel>
         OnHideTableToggleValueChanged();
     }
 
-    void StakeResponseRecieved(Socket socket, Packet packet, params object[] args)
+    void StakeResponseReceived(Socket socket, Packet packet, params object[] args)
     {
         Debug.Log(packet.ToString());
 

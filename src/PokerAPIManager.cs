@@ -67,7 +67,7 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         _isConnected = true;
         // Game events are registered only after the connection is up, and again on every
         // reconnect.
-        UIManager.Instance.regesterEvent();
+        UIManager.Instance.registerEvent();
     }
 
     /// <summary>
@@ -819,11 +819,11 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         }
     }
 
-    public void LoginWithFB(string appId, string devideId, string username, string firstname, string lastname, string profilePic, string gender, SocketIOAckCallback action)
+    public void LoginWithFB(string appId, string deviceId, string username, string firstname, string lastname, string profilePic, string gender, SocketIOAckCallback action)
     {
         JSON_Object json = new JSON_Object();
         json.put("AppId", appId);
-        json.put("DeviceId", devideId);
+        json.put("DeviceId", deviceId);
         json.put("Username", username);
         json.put("Firstname", firstname);
         json.put("Lastname", lastname);
@@ -899,11 +899,11 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
     /// <param name="bigBlind">Big blind.</param>
     /// <param name="limitType">If set to <c>true</c> limit type.</param>
     /// <param name="seats">Seats.</param>
-    /// <param name="byInAmountMin">By in amount minimum.</param>
-    /// <param name="byInAmountMax">By in amount max.</param>
+    /// <param name="buyInAmountMin">Buy-in amount minimum.</param>
+    /// <param name="buyInAmountMax">Buy-in amount max.</param>
     /// <param name="selectedBuyin">Selected buyin.</param>
     /// <param name="action">Action.</param>
-    public void DirectSubscribeRoom(GameType gameType, double smallBlind, double bigBlind, bool limitType, int seats, double byInAmountMin, double byInAmountMax, double selectedBuyin, SocketIOAckCallback action)
+    public void DirectSubscribeRoom(GameType gameType, double smallBlind, double bigBlind, bool limitType, int seats, double buyInAmountMin, double buyInAmountMax, double selectedBuyin, SocketIOAckCallback action)
     {
         JSON_Object json = new JSON_Object();
         json.put("playerId", Constants.Player.PlayerInfo.id);
@@ -914,8 +914,8 @@ public class PokerAPIManager : Singleton<PokerAPIManager>
         json.put("limitType", limitType);
         // The seat count is sent under the key "numberofset", as the server expects it.
         json.put("numberofset", seats);
-        json.put("byInAmountMin", byInAmountMin);
-        json.put("byInAmountMax", byInAmountMax);
+        json.put("byInAmountMin", buyInAmountMin);
+        json.put("byInAmountMax", buyInAmountMax);
         json.put("chips", selectedBuyin);
         // Auto buy-in is always turned off when subscribing this way.
         json.put("autoBuyin", false);

@@ -421,7 +421,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
 	/// </summary>
 	public void SetStrengthMeter (string handRank)
 	{
-		var value = Utility.Instance.GetHandRankStregthMeterValue(handRank);
+		var value = Utility.Instance.GetHandRankStrengthMeterValue(handRank);
 		StopCoroutine ("AnimateStrengthMeter");
 		StartCoroutine ("AnimateStrengthMeter", value);
 	}
@@ -853,7 +853,7 @@ public class PokerPlayer : Singleton<PokerPlayer>
         }
 	}
 
-    private void OnGameStarted(Socket scoket, Packet packet, params object[] args)
+    private void OnGameStarted(Socket socket, Packet packet, params object[] args)
     {
         playerCanvasGroup.alpha = 1;
         imgFold.Close();

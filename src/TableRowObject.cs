@@ -27,7 +27,7 @@ public class TableRowObject : Singleton<TableRowObject> {
 		
 	}
 
-	void OnTableInfoRecieved(Socket socket, Packet packet, params object[] args)
+	void OnTableInfoReceived(Socket socket, Packet packet, params object[] args)
 	{
 		JSONArray jArray = new JSONArray(packet.ToString());
 		PokerEventResponse<PokerTable> resp = JsonUtility.FromJson<PokerEventResponse<PokerTable>>(jArray.getString(0));
@@ -70,7 +70,7 @@ public class TableRowObject : Singleton<TableRowObject> {
 
 	public void GetTableInfo()
 	{
-		PokerAPIManager.Instance.GetRoomInfo(tableId, OnTableInfoRecieved);
+		PokerAPIManager.Instance.GetRoomInfo(tableId, OnTableInfoReceived);
 	}
 	#endregion
 

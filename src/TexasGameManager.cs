@@ -243,7 +243,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         gameSocket.On("RevertPoint", OnRevertPointReceived);
 
-        gameSocket.On("TournamentFinished", OnTournamnetFinished);
+        gameSocket.On("TournamentFinished", OnTournamentFinished);
 
         gameSocket.On("BlindLevelUpdated", OnBlindLevelUpdated);
 
@@ -373,7 +373,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         gameSocket.Off("RevertPoint", OnRevertPointReceived);
 
-        gameSocket.Off("TournamentFinished", OnTournamnetFinished);
+        gameSocket.Off("TournamentFinished", OnTournamentFinished);
 
         gameSocket.Off("BlindLevelUpdated", OnBlindLevelUpdated);
 
@@ -722,7 +722,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Chips returned to a single player. They are animated from the pot to that seat and added to
     /// its stack.
     /// </summary>
-    private void OnRevertPointReceived(Socket scoket, Packet packet, params object[] args)
+    private void OnRevertPointReceived(Socket socket, Packet packet, params object[] args)
     {
         Log("OnRevertPointReceived : " + packet.ToString());
 
@@ -1059,7 +1059,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Registered in OnEnable so the event is consumed; side pots are shown from RoundComplete
     /// instead.
     /// </summary>
-    private void OnPlayerSidePotReceived(Socket scoket, Packet packet, params object[] args)
+    private void OnPlayerSidePotReceived(Socket socket, Packet packet, params object[] args)
     {
     }
 
@@ -1126,7 +1126,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Tournament results go to the shared winner panel. There is no activeSelf guard, so they show
     /// even if the table panel has closed.
     /// </summary>
-    private void OnTournamnetFinished(Socket socket, Packet packet, params object[] args)
+    private void OnTournamentFinished(Socket socket, Packet packet, params object[] args)
     {
         Log("OnTournamnetFinished  : " + packet.ToString());
 

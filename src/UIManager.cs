@@ -126,7 +126,7 @@ public class UIManager : Singleton<UIManager>
     /// Registers the events outside any table. It runs on every connect, so each handler is taken
     /// off before it is put on, never twice.
     /// </summary>
-    public void regesterEvent()
+    public void registerEvent()
     {
         socketManager.Socket.Off("UpdatePlayerChips", OnUpdatePlayerChips);
         socketManager.Socket.On("UpdatePlayerChips", OnUpdatePlayerChips);

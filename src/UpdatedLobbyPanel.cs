@@ -41,7 +41,7 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
 
     private void OnEnable()
     {
-        // Stays empty until StakeResponseRecieved fills it, so dropdownStake.value has no stake to
+        // Stays empty until StakeResponseReceived fills it, so dropdownStake.value has no stake to
         // point at before then.
         dropdownStake.ClearOptions();
 
@@ -49,9 +49,9 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
         OnLimitTypeToggleValueChanged();
         OnBuyinToggleValueChanged();
 
-        // The loader stays up until StakeResponseRecieved hides it.
+        // The loader stays up until StakeResponseReceived hides it.
         UIManager.Instance.DisplayLoader("Please wait..");
-        PokerAPIManager.Instance.GetStakes(StakeResponseRecieved);
+        PokerAPIManager.Instance.GetStakes(StakeResponseReceived);
     }
 
     private void OnDisable()
@@ -178,7 +178,7 @@ public class UpdatedLobbyPanel : Singleton<UpdatedLobbyPanel>
         }
     }
 
-    private void StakeResponseRecieved(Socket socket, Packet packet, params object[] args)
+    private void StakeResponseReceived(Socket socket, Packet packet, params object[] args)
     {
         Debug.Log(packet.ToString());
 

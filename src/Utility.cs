@@ -54,7 +54,7 @@ public class Utility : Singleton<Utility>
     /// The strength meter's fill for a hand category, from 0.1 for a high card to 1 for a royal
     /// flush; 0 for a message that names none.
     /// </summary>
-    public float GetHandRankStregthMeterValue(string handRank)
+    public float GetHandRankStrengthMeterValue(string handRank)
     {
         int index = GetHandRankIndex(handRank);
         return (index + 1) / (float)HandRanks.Length;

@@ -114,11 +114,11 @@ namespace Tests
                 {
                     Assert.Equal(names[i], utility.GetHandRank(names[i]));
                     Assert.Equal(names[i], utility.GetHandRank(names[i].ToLowerInvariant()));
-                    Assert.Equal((i + 1) / 10f, utility.GetHandRankStregthMeterValue(names[i]), 5);
+                    Assert.Equal((i + 1) / 10f, utility.GetHandRankStrengthMeterValue(names[i]), 5);
                 }
                 Assert.Equal("No hand", utility.GetHandRank("No hand"));
-                Assert.Equal(0f, utility.GetHandRankStregthMeterValue("No hand"));
-                Assert.Equal(0f, utility.GetHandRankStregthMeterValue(null));
+                Assert.Equal(0f, utility.GetHandRankStrengthMeterValue("No hand"));
+                Assert.Equal(0f, utility.GetHandRankStrengthMeterValue(null));
             }
             finally
             {
