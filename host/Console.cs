@@ -17,7 +17,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// Runs the console commands of DESIGN.md ("The host") against the current scene. Type[i] is the
+    /// Runs the console commands of the README ("The host's console") against the current scene. Type[i] is the
     /// i-th active component of that type (FindObjectsOfType order); the index may be left out for 0.
     /// </summary>
     public class HostConsole

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The account jobs (JOBS.md 3 to 14), driven through the panels as a player would.
+    /// The account screens, driven through the panels as a player would.
     /// </summary>
     public class AccountTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The lobby jobs (JOBS.md 15 to 19): the lobby's own values, the cash game form, the room list
+    /// The lobby: the lobby's own values, the cash game form, the room list
     /// with its filters, creating a table and the sit-and-go lobby.
     /// </summary>
     public class LobbyTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The public parts that no screen reaches (jobs 31 to 33), called as a caller would.
+    /// The public parts that no screen reaches, called as a caller would.
     /// </summary>
     public class PartsTests
     {

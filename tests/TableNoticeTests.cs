@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The second half of the table jobs (JOBS.md 26 to 30): leaving, the log, chat and chips buttons,
+    /// The rest of the table: leaving, the log, chat and chips buttons,
     /// the server's notices with side pots, the sit-and-go's blinds and winner panel, pause and resume.
     /// </summary>
     public class TableNoticeTests

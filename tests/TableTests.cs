@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The table (jobs 20 to 25): opening and seating, a hand in Texas and Omaha, pre-bets, chat,
+    /// The table: opening and seating, a hand in Texas and Omaha, pre-bets, chat,
     /// tips and the rebuy toggle; then the rules the table rests on.
     /// </summary>
     public class TableTests
@@ -24,7 +24,7 @@ namespace Tests
             get { return Table.betPanel; }
         }
 
-        #region Jobs
+        #region Play
 
         [Fact]
         public void TableFromTheListReplaysTheHandInProgressAndSeatsThePlayerWithTheBuyinPanel()

@@ -1,4 +1,4 @@
-// Stands in for the game's server: its answers to the client's requests (SERVER.md), each with the
+// Stands in for the game's server: its answers to the client's requests, each with the
 // response shape that its reader in src/ declares. Every request is taken on any namespace.
 using System;
 using System.Collections.Generic;
