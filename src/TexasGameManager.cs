@@ -155,7 +155,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Collects dealt cards and pot chips. Nothing in this class clears it; they are removed by
     /// destroying the children of their parent transforms.
     /// </summary>
-    private List<GameObject> instantiatedObjList = new List<GameObject>();
+    private List<GameObject> dealtCardsAndChipsList = new List<GameObject>();
 
     private bool _isPreviewOpen;
 
@@ -2268,7 +2268,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 {
                     GameObject card = Instantiate(cardPrefab);
                     card.transform.SetParent(cardsParentForInstantiatedCards, false);
-                    instantiatedObjList.Add(card);
+                    dealtCardsAndChipsList.Add(card);
 
                     Vector3 fromPos = cardGeneratePosition.position;
                     Vector3 fromAngle = imgDealer.transform.localEulerAngles;
@@ -2459,7 +2459,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 potChipsObj.GetComponentInChildren<Text>().text = wnrObj.amount.ConvertToCommaSeparatedValue();
                 PotAmount -= wnrObj.amount;
 
-                instantiatedObjList.Add(potChipsObj);
+                dealtCardsAndChipsList.Add(potChipsObj);
 
                 potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
 
@@ -2500,7 +2500,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 GameObject potChipsObj = Instantiate(txtPotAmount.transform.parent.gameObject);
                 potChipsObj.SetActive(true);
                 potChipsObj.GetComponentInChildren<Text>().text = wnrObj.amount.ConvertToCommaSeparatedValue();
-                instantiatedObjList.Add(potChipsObj);
+                dealtCardsAndChipsList.Add(potChipsObj);
 
                 potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
 
@@ -2619,7 +2619,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
         potChipsObj.GetComponentInChildren<Text>().text = wnr.amount.ConvertToCommaSeparatedValue();
         PotAmount -= wnr.amount;
 
-        instantiatedObjList.Add(potChipsObj);
+        dealtCardsAndChipsList.Add(potChipsObj);
 
         potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
 
@@ -2674,7 +2674,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
             GameObject tc = Instantiate(cardPrefab);
             tc.transform.SetParent(cardsParentForInstantiatedCards, false);
-            instantiatedObjList.Add(tc);
+            dealtCardsAndChipsList.Add(tc);
             Vector3 fromPos = imgDealer.transform.position;
             Vector3 toPos = tableCardsList[i].transform.position;
             Vector3 fromScale = Vector3.zero;
