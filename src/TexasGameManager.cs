@@ -2421,43 +2421,43 @@ public class TexasGameManager : Singleton<TexasGameManager>
     private IEnumerator DisplayWinningAnimation(PokerGameWinner winner)
     {
         yield return new WaitForSeconds(0.25f);
-        foreach (PokerGameWinner.Winner wnrObj in winner.winners)
+        foreach (PokerGameWinner.Winner potWinner in winner.winners)
         {
-            Log(wnrObj.playerName + " has won the game with " + wnrObj.hand.message + " rank");
+            Log(potWinner.playerName + " has won the game with " + potWinner.hand.message + " rank");
 
-            PokerPlayer winnerPlayer = GetPlayerById(wnrObj.playerId);
+            PokerPlayer winnerPlayer = GetPlayerById(potWinner.playerId);
             if (winnerPlayer != null)
             {
                 // Hand rank and winning cards are shown only when more than one player reached
                 // showdown. A win by folds shows only the amount.
                 if (GetActivePlayersCount() > 1)
                 {
-                    winnerPlayer.txtWinnerHandRank.text = Utility.Instance.GetHandRank(wnrObj.hand.message);
+                    winnerPlayer.txtWinnerHandRank.text = Utility.Instance.GetHandRank(potWinner.hand.message);
                     winnerPlayer.HighlightWinner();
 
-                    winnerPlayer.HighlightWinningCards(wnrObj.hand);
+                    winnerPlayer.HighlightWinningCards(potWinner.hand);
 
-                    string historyMessage = "<color=red>" + wnrObj.playerName + "</color>" + " won " +
-                                            wnrObj.amount.ConvertToCommaSeparatedValue() + " chips with " +
-                                            wnrObj.hand.message;
-                    UIManager.Instance.historyPanel.StorePokerWinnerHistory(historyMessage, wnrObj.hand.bestCards);
+                    string historyMessage = "<color=red>" + potWinner.playerName + "</color>" + " won " +
+                                            potWinner.amount.ConvertToCommaSeparatedValue() + " chips with " +
+                                            potWinner.hand.message;
+                    UIManager.Instance.historyPanel.StorePokerWinnerHistory(historyMessage, potWinner.hand.bestCards);
                 }
                 else
                 {
                     winnerPlayer.HighlightWinner();
 
-                    string historyMessage = "<color=red>" + wnrObj.playerName + "</color>" + " won " +
-                                            wnrObj.amount.ConvertToCommaSeparatedValue() + " chips.";
+                    string historyMessage = "<color=red>" + potWinner.playerName + "</color>" + " won " +
+                                            potWinner.amount.ConvertToCommaSeparatedValue() + " chips.";
                     UIManager.Instance.historyPanel.StorePokerWinnerHistory(historyMessage, null);
                 }
             }
 
-            if (wnrObj.sidePotPlayerIndex == -1) //POT
+            if (potWinner.sidePotPlayerIndex == -1) //POT
             {
                 GameObject potChipsObj = Instantiate(txtPotAmount.transform.parent.gameObject);
                 potChipsObj.SetActive(true);
-                potChipsObj.GetComponentInChildren<Text>().text = wnrObj.amount.ConvertToCommaSeparatedValue();
-                PotAmount -= wnrObj.amount;
+                potChipsObj.GetComponentInChildren<Text>().text = potWinner.amount.ConvertToCommaSeparatedValue();
+                PotAmount -= potWinner.amount;
 
                 dealtCardsAndChipsList.Add(potChipsObj);
 
@@ -2481,16 +2481,16 @@ public class TexasGameManager : Singleton<TexasGameManager>
                 // The main pot is cleared after the first main-pot winner's flight, so a split pot
                 // shows nothing left for later winners.
                 PotAmount = 0;
-                if (wnrObj.rackAmount > 0)
+                if (potWinner.rackAmount > 0)
                 {
                     // Any rack amount animates from the pot to the dealer and fades out, on its
                     // own coroutine.
-                    StartCoroutine(DisplayRackAmountAnimation(wnrObj.rackAmount, fromPos, imgDealer.transform.position));
+                    StartCoroutine(DisplayRackAmountAnimation(potWinner.rackAmount, fromPos, imgDealer.transform.position));
                 }
 
                 if (winnerPlayer != null)
                 {
-                    winnerPlayer.BuyInAmount += wnrObj.amount;
+                    winnerPlayer.BuyInAmount += potWinner.amount;
                 }
 
                 Destroy(potChipsObj, 0.25f);
@@ -2499,7 +2499,7 @@ public class TexasGameManager : Singleton<TexasGameManager>
             {
                 GameObject potChipsObj = Instantiate(txtPotAmount.transform.parent.gameObject);
                 potChipsObj.SetActive(true);
-                potChipsObj.GetComponentInChildren<Text>().text = wnrObj.amount.ConvertToCommaSeparatedValue();
+                potChipsObj.GetComponentInChildren<Text>().text = potWinner.amount.ConvertToCommaSeparatedValue();
                 dealtCardsAndChipsList.Add(potChipsObj);
 
                 potChipsObj.transform.SetParent(instantiatedObjectsParent, false);
@@ -2508,20 +2508,20 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
                 if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
                 {
-                    fromPos = sidePotImageList[wnrObj.sidePotPlayerIndex].transform.position;
-                    toPos = playersList[wnrObj.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
+                    fromPos = sidePotImageList[potWinner.sidePotPlayerIndex].transform.position;
+                    toPos = playersList[potWinner.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
                 }
                 else
                 {
-                    fromPos = sidePotImageList[wnrObj.sidePotPlayerIndex].transform.position;
-                    toPos = OMAPlayersList[wnrObj.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
+                    fromPos = sidePotImageList[potWinner.sidePotPlayerIndex].transform.position;
+                    toPos = OMAPlayersList[potWinner.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
                 }
 
                 SoundManager.Instance.PlayChipSound();
 
-                if (wnrObj.rackAmount > 0)
+                if (potWinner.rackAmount > 0)
                 {
-                    StartCoroutine(DisplayRackAmountAnimation(wnrObj.rackAmount, fromPos, imgDealer.transform.position));
+                    StartCoroutine(DisplayRackAmountAnimation(potWinner.rackAmount, fromPos, imgDealer.transform.position));
                 }
 
                 if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
@@ -2529,31 +2529,31 @@ public class TexasGameManager : Singleton<TexasGameManager>
                     // The side-pot total is read back from its label: commas are stripped and the
                     // payout and rack are subtracted. For example, "1,500" - 1,000 - 50 = 450
                     // stays visible, and the badge hides once the total reaches 0.
-                    string sidePotText = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
+                    string sidePotText = sidePotImageList[potWinner.sidePotPlayerIndex].GetComponentInChildren<Text>()
                         .text;
                     long sidePotAmount = long.Parse(sidePotText.Replace(",", string.Empty));
-                    sidePotAmount -= wnrObj.amount;
-                    sidePotAmount -= wnrObj.rackAmount;
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
+                    sidePotAmount -= potWinner.amount;
+                    sidePotAmount -= potWinner.rackAmount;
+                    sidePotImageList[potWinner.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
                         sidePotAmount.ConvertToCommaSeparatedValue();
 
-                    playersList[wnrObj.winnerSeatIndex].BuyInAmount += wnrObj.amount;
+                    playersList[potWinner.winnerSeatIndex].BuyInAmount += potWinner.amount;
 
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
+                    sidePotImageList[potWinner.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
                 }
                 else
                 {
-                    string sidePotText = sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>()
+                    string sidePotText = sidePotImageList[potWinner.sidePotPlayerIndex].GetComponentInChildren<Text>()
                         .text;
                     long sidePotAmount = long.Parse(sidePotText.Replace(",", string.Empty));
-                    sidePotAmount -= wnrObj.amount;
-                    sidePotAmount -= wnrObj.rackAmount;
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
+                    sidePotAmount -= potWinner.amount;
+                    sidePotAmount -= potWinner.rackAmount;
+                    sidePotImageList[potWinner.sidePotPlayerIndex].GetComponentInChildren<Text>().text =
                         sidePotAmount.ConvertToCommaSeparatedValue();
 
-                    OMAPlayersList[wnrObj.winnerSeatIndex].BuyInAmount += wnrObj.amount;
+                    OMAPlayersList[potWinner.winnerSeatIndex].BuyInAmount += potWinner.amount;
 
-                    sidePotImageList[wnrObj.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
+                    sidePotImageList[potWinner.sidePotPlayerIndex].gameObject.SetActive(sidePotAmount > 0);
                 }
 
                 float t = 0;
@@ -2612,12 +2612,12 @@ public class TexasGameManager : Singleton<TexasGameManager>
     /// Flies the returned amount from the pot to the player's stack. It is added to the stack only
     /// after the flight ends.
     /// </summary>
-    private IEnumerator DisplayRevertPointAnimation(PokerGameWinner.Winner wnr)
+    private IEnumerator DisplayRevertPointAnimation(PokerGameWinner.Winner revertPoint)
     {
         GameObject potChipsObj = Instantiate(txtRevertPoint.transform.parent.gameObject);
         potChipsObj.SetActive(true);
-        potChipsObj.GetComponentInChildren<Text>().text = wnr.amount.ConvertToCommaSeparatedValue();
-        PotAmount -= wnr.amount;
+        potChipsObj.GetComponentInChildren<Text>().text = revertPoint.amount.ConvertToCommaSeparatedValue();
+        PotAmount -= revertPoint.amount;
 
         dealtCardsAndChipsList.Add(potChipsObj);
 
@@ -2628,11 +2628,11 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
         {
-            toPos = playersList[wnr.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
+            toPos = playersList[revertPoint.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
         }
         else
         {
-            toPos = OMAPlayersList[wnr.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
+            toPos = OMAPlayersList[revertPoint.winnerSeatIndex].txtOtherPlayerBuyinAmount.transform.position;
         }
 
         SoundManager.Instance.PlayChipSound();
@@ -2650,11 +2650,11 @@ public class TexasGameManager : Singleton<TexasGameManager>
 
         if (UIManager.Instance.lobbyPanel.gameType == GameType.Texas)
         {
-            playersList[wnr.winnerSeatIndex].BuyInAmount += wnr.amount;
+            playersList[revertPoint.winnerSeatIndex].BuyInAmount += revertPoint.amount;
         }
         else
         {
-            OMAPlayersList[wnr.winnerSeatIndex].BuyInAmount += wnr.amount;
+            OMAPlayersList[revertPoint.winnerSeatIndex].BuyInAmount += revertPoint.amount;
         }
     }
 
