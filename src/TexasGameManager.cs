@@ -507,7 +507,8 @@ public class TexasGameManager : Singleton<TexasGameManager>
             // The replay below rebuilds the bets and the round log from nothing, so what a
             // resubscribe finds already shown is not counted twice.
             HistoryManager.GetInstance().ResetHistory();
-            foreach (PokerPlayer plr in UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList)
+            List<PokerPlayer> plrsList = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList;
+            foreach (PokerPlayer plr in plrsList)
             {
                 plr.BetAmount = 0;
             }
@@ -524,7 +525,6 @@ public class TexasGameManager : Singleton<TexasGameManager>
             // The server has reported the seated players: a watcher gets the free seats' buttons
             // back (DisableSeat closed them all) to take one with the buy-in panel.
             List<Button> seatBtnList = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? seatButtonsList : OMASeatButtonsList;
-            List<PokerPlayer> plrsList = UIManager.Instance.lobbyPanel.gameType == GameType.Texas ? playersList : OMAPlayersList;
             for (int i = 0; !HasJoinedRoom && i < seatBtnList.Count && i < UIManager.Instance.lobbyPanel.totalSeat; i++)
             {
                 seatBtnList[i].gameObject.SetActive(!plrsList[i].gameObject.activeSelf);
